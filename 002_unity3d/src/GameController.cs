@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
-using EventLibraries;
 
 #pragma warning disable 219, 168
 

@@ -1,8 +1,6 @@
 using UnityEngine;
-using EventHandlerUtils;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 public class ImageColorButton : MonoBehaviour
 {

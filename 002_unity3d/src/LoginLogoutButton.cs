@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using EventHandlerUtils;
-using UnityEngine.UI.Extensions;
 using LitJson;
 
 public class LoginLogoutButton : MonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using EventHandlerUtils;
 using UnityEngine.EventSystems;
 
 public class MainPageAnimation : MonoBehaviour

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Security.Cryptography;
 using LitJson;
-using BestHTTP;
-using Wechat;
 using WebSocketSharp;
 
 /// <summary>

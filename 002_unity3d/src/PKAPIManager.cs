@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
-using Wechat;
-using BestHTTP;
 
 /// <summary>
 /// Wraps game-server requests. Each public call starts a coroutine that issues the APITool request

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// Builds matrix puzzles. It places cells of a 2x2, 3x3 or 4x4 grid in a unit square, mirrors and
 /// merges those areas, and changes a list of symbol values with one of 29 numbered modes.
 /// </summary>
-public class PassMatrixController : AssessmentTest
+public partial class PassMatrixController : AssessmentTest
 {
     /// <summary>
     /// Index order used by ChangeEffect modes 0 to 4. Every entry must be a valid index into the

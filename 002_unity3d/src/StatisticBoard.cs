@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using EventHandlerUtils;
 using LitJson;
 
 public class StatisticBoard : MonoBehaviour

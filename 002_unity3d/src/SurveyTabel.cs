@@ -1,9 +1,7 @@
 using UnityEngine;
 using LitJson;
-using EventHandlerUtils;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 public class SurveyTabel : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using EventHandlerUtils;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
