@@ -17,12 +17,12 @@ public class Audiom : MonoBehaviour
 
     public void pressdown()
     {
-        Utils.print(LogLevel.warning,"down");
+        Utils.print(LogLevel.WARNING,"down");
         aus.PlayOneShot(clips[0],1f);
     }
     public void pressup()
     {
-        Utils.print(LogLevel.warning, "up");
+        Utils.print(LogLevel.WARNING, "up");
         // Needs at least two clips; index 1 is the release sound, so a one-element array throws
         // here.
         aus.PlayOneShot(clips[1],1f);

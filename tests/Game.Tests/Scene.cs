@@ -15,7 +15,22 @@ public abstract class SceneTest : IDisposable {
 		Application.persistentDataPath = dir;
 	}
 
-	public virtual void Dispose() { PlayerLoop.Reset(); }
+	public virtual void Dispose() {
+		foreach (Exception e in PlayerLoop.Exceptions) Console.Error.WriteLine("script exception: " + e.Message + e.StackTrace.Split((char)10)[0]);
+		PlayerLoop.Reset();
+	}
+
+	/// <summary>The program's start: the first scene, built by the start example, for a few frames.</summary>
+	protected static void Launch() {
+		StartScene.RegisterLevels();
+		Application.LoadLevel(StartScene.FirstLevel);
+		PlayerLoop.RunFrames(3);
+	}
+
+	/// <summary>A registered page of the menu canvas.</summary>
+	protected static GameObject Page(string name) {
+		return Host.Get<System.Collections.Generic.Dictionary<string, GameObject>>(SceneManager.GetInstance(), "pagedic")[name];
+	}
 
 	/// <summary>A UI object (with a RectTransform) under the parent, with the components given.</summary>
 	public static GameObject UI(string name, Transform parent = null, params Type[] components) {

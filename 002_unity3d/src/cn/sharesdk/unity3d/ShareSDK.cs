@@ -70,6 +70,17 @@ namespace cn.sharesdk.unity3d
 		public string ShareByAppClient = "true";
 	}
 	#endregion
+	#region QQ
+	[System.Serializable]
+	public class QQ : DevInfo
+	{
+		public const int type = 24;
+		public string SortId = "2";
+		public string AppId = "YOUR_QQ_APP_ID";
+		public string AppKey = "YOUR_QQ_APP_KEY";
+		public string ShareByAppClient = "true";
+	}
+	#endregion
 	#endregion
 	#region 微信 和 微信朋友圈 和 微信收藏
 	[System.Serializable]

@@ -1,0 +1,89 @@
+// The host's part: the first scene (persistent managers, popups, the menu canvas with its pages) with its
+// inspector values, and the levels that the scripts load by name.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class StartScene {
+	/// <summary>APITool's host: the client calls http://dev.&lt;host&gt;/api/&lt;name&gt;.</summary>
+	public const string ApiHost = "api.gameserver.example";
+	public const string FirstLevel = "Launch", MenuLevel = "MainPage";
+
+	public static readonly string[] Pages = {
+		"HomePage", "LoginPage", "RegisterPage", "SettingPage", "ForgetPasswordPage", "UpdatePasswordPage",
+		"PersonalPage", "FriendPage", "MessagePage", "RankPage", "GradePage", "TrainPage", "GamesPage",
+		"StatisticPage", "FeedBackPage", "QuitPage", "ChallengerPage"
+	};
+
+	public static void RegisterLevels() {
+		PlayerLoop.RegisterLevel(FirstLevel, 0, Build);
+		PlayerLoop.RegisterLevel(MenuLevel, 1, null);
+	}
+
+	/// <summary>The first scene's objects.</summary>
+	public static void Build() {
+		GameObject managers = new GameObject("DonotDestroy");
+		managers.AddComponent<BroadcastManager>();
+		managers.AddComponent<DonotDestroy>();
+		Host.Set(managers.AddComponent<APITool>(), "_host", ApiHost);
+		managers.AddComponent<LoginManager>();
+		SceneManager sm = managers.AddComponent<SceneManager>();
+		sm.menuscene = MenuLevel;
+		sm.beginpkscene = "LoadingScene";
+		sm.begintraining = "TrainingScene";
+		managers.AddComponent<SoundManager>();
+		managers.AddComponent<PhysicalManager>();
+		managers.AddComponent<Notification>();
+		managers.AddComponent<PKAPIManager>();
+		managers.AddComponent<FriendAPIManager>();
+		managers.AddComponent<PlantformManager>();
+		managers.AddComponent<ResourceLoad>();
+		managers.AddComponent<SetHead>();
+		managers.AddComponent<ShotSharePicture>();
+
+		BuildPopups(managers.transform);
+
+		GameObject menu = Host.UI("MenuPageCanvas", null, typeof(Canvas), typeof(DonotDestroy), typeof(Menuroot));
+		((RectTransform)menu.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+		foreach (string page in Pages) Page(page, menu.transform);
+		Host.UI<GuidePageControler>("GuidePage", menu.transform);
+		new GameObject("Main Camera", typeof(Camera));
+	}
+
+	/// <summary>A page of the menu canvas, registering itself under its "pagename".</summary>
+	public static GameObject Page(string name, Transform menu) {
+		GameObject page = Host.UI(name, menu, typeof(CustomerDefinedStyle));
+		CustomerDefinedStyle style = page.GetComponent<CustomerDefinedStyle>();
+		style.propertyNames.Add("pagename");
+		style.propertyValues.Add(name);
+		page.AddComponent<AutoRegisterScript>();
+		return page;
+	}
+
+	static void BuildPopups(Transform parent) {
+		GameObject canvas = Host.UI("PopupCanvas", parent, typeof(Canvas));
+		PopupManager pm = canvas.AddComponent<PopupManager>();
+		pm.noreply = Window<PW_NoReply>(canvas.transform);
+		pm.single = Window<PW_Single>(canvas.transform);
+		pm.choice = Window<PW_Choice>(canvas.transform);
+		pm.notification = Window<PW_Notification>(canvas.transform);
+		pm.friend = Window<PW_Friend>(canvas.transform);
+		pm.level = Window<PW_Level>(canvas.transform);
+		pm.hodeon = Window<PW_Hodeon>(canvas.transform);
+		pm.share = Window<PW_Share>(canvas.transform);
+		Button[] buttons = new Button[4];
+		for (int i = 0; i < 4; i++) {
+			buttons[i] = Host.UI("sharebutton" + i, pm.share.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
+			buttons[i].GetComponent<Image>().sprite = Resources.Load<Sprite>("Textures/sharebutton" + i);
+			buttons[i].spriteState = new SpriteState { highlightedSprite = Resources.Load<Sprite>("Textures/highlighted" + i),
+				pressedSprite = Resources.Load<Sprite>("Textures/pressed" + i), disabledSprite = Resources.Load<Sprite>("Textures/disabled" + i) };
+		}
+		pm.share.sharebuttons = buttons;
+	}
+
+	static T Window<T>(Transform parent) where T : PopWindow {
+		T window = Host.Script<T>(typeof(T).Name, parent);
+		window.gameObject.SetActive(false);
+		return window;
+	}
+}
