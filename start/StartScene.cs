@@ -48,6 +48,10 @@ public static class StartScene {
 		foreach (string page in Pages) Page(page, menu.transform);
 		Host.UI<GuidePageControler>("GuidePage", menu.transform);
 		new GameObject("Main Camera", typeof(Camera));
+
+		GameObject launch = Host.UI("LaunchCanvas", null, typeof(Canvas));
+		Host.UI<LoginPanelAnimation>("LoginPanel", launch.transform);
+		Host.Script<BrainpkDev>("DevLabel", launch.transform);
 	}
 
 	/// <summary>A page of the menu canvas, registering itself under its "pagename".</summary>

@@ -23,7 +23,7 @@ namespace UnityEngine {
 		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static string pendingLevel;
 		static AsyncOperation pendingLoad;
-		internal static int assetDepth, buildDepth, pendingRequests;
+		internal static int assetDepth, buildDepth, pendingRequests, generation;
 		static Stopwatch clock = Stopwatch.StartNew();
 		static double lastFrame;
 
@@ -57,7 +57,7 @@ namespace UnityEngine {
 			foreach (GameObject g in objects.ToList()) if (!g.destroyed) DestroyNow(g);
 			objects.Clear(); components.Clear(); coroutines.Clear(); invokes.Clear(); tickers.Clear(); destroys.Clear();
 			levels.Clear(); prefabs.Clear(); Exceptions.Clear(); Resources.cache.Clear();
-			pendingLevel = null; pendingLoad = null; assetDepth = buildDepth = 0; QuitRequested = false; OnLog = null;
+			pendingLevel = null; pendingLoad = null; assetDepth = buildDepth = pendingRequests = 0; generation++; QuitRequested = false; OnLog = null;
 			Time.time = 0f; Time.deltaTime = 0f; Time.timeScale = 1f; FrameCount = 0; lastFrame = clock.Elapsed.TotalSeconds;
 			Application.loadedLevelName = string.Empty; Application.loadedLevel = -1;
 			Input.Clear();

@@ -38,6 +38,7 @@ namespace UnityEngine {
 
 		void Send(HttpRequestMessage req) {
 			Interlocked.Increment(ref PlayerLoop.pendingRequests);
+			int generation = PlayerLoop.generation;
 			Task.Run(async () => {
 				try {
 					using (HttpResponseMessage res = await client.SendAsync(req)) {
@@ -48,7 +49,7 @@ namespace UnityEngine {
 				} catch (Exception e) {
 					failure = e.InnerException != null ? e.InnerException.Message : e.Message;
 				} finally {
-					Interlocked.Decrement(ref PlayerLoop.pendingRequests);
+					if (generation == PlayerLoop.generation) Interlocked.Decrement(ref PlayerLoop.pendingRequests);
 					done = true;
 				}
 			});

@@ -7,16 +7,20 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public abstract class SceneTest : IDisposable {
+	static SceneTest() { GameServer.ServerHost.Start(); }
+
 	protected SceneTest() {
+		GameServer.Api.Reset();
+		GameServer.Match.Reset();
 		PlayerLoop.Reset();
-		PlayerLoop.TimeFactor = 1f;
+		PlayerLoop.TimeFactor = 10f;
 		PlayerLoop.FrameSleep = 1;
 		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Application.persistentDataPath = dir;
 	}
 
 	public virtual void Dispose() {
-		foreach (Exception e in PlayerLoop.Exceptions) Console.Error.WriteLine("script exception: " + e.Message + e.StackTrace.Split((char)10)[0]);
+		foreach (Exception e in PlayerLoop.Exceptions) File.AppendAllText("/tmp/script-exceptions.txt", GetType().Name + ": " + e.GetType().Name + " " + e.Message + e.StackTrace.Split((char)10)[0] + "\n");
 		PlayerLoop.Reset();
 	}
 
@@ -25,6 +29,19 @@ public abstract class SceneTest : IDisposable {
 		StartScene.RegisterLevels();
 		Application.LoadLevel(StartScene.FirstLevel);
 		PlayerLoop.RunFrames(3);
+	}
+
+	/// <summary>The program started again: every object gone, the saved data kept.</summary>
+	protected static void Restart() {
+		PlayerLoop.Reset();
+		Launch();
+	}
+
+	/// <summary>The window a popup shows, once it is up.</summary>
+	protected static T Popup<T>() where T : PopWindow {
+		T window = UnityEngine.Object.FindObjectOfType<T>();
+		Assert.True(window != null, typeof(T).Name + " is not shown");
+		return window;
 	}
 
 	/// <summary>A registered page of the menu canvas.</summary>
