@@ -39,6 +39,8 @@ namespace GameServer {
 		static List<PkLog> logs = new List<PkLog>();
 		static Dictionary<string, List<Dictionary<string, string>>> received = new Dictionary<string, List<Dictionary<string, string>>>();
 		static int counter;
+		// Pushes sent with notify, by target guid, as the push service would deliver them to the device.
+		public static Dictionary<string, List<Dictionary<string, string>>> Pushes = new Dictionary<string, List<Dictionary<string, string>>>();
 
 		// Order of the six abilities; a game's "type" and the suggestion's "suggest" are the flag 1 << index.
 		static readonly string[] Abilities = { "speed", "memory", "calc", "psolving", "flexi", "focus" };
@@ -55,7 +57,7 @@ namespace GameServer {
 		public static void Reset() {
 			lock (gate) {
 				users.Clear(); names.Clear(); tokens.Clear(); codes.Clear(); oauth.Clear();
-				uploads.Clear(); logs.Clear(); received.Clear(); counter = 0;
+				uploads.Clear(); logs.Clear(); received.Clear(); Pushes.Clear(); counter = 0;
 				LatestVersion = null; ForceUpgrade = false; Delay = TimeSpan.Zero;
 			}
 		}
@@ -190,7 +192,9 @@ namespace GameServer {
 				return new JsonObject();
 			}
 			case "notify": {
-				Me(); Other(F("guid"), 3008);
+				Me(); var o = Other(F("guid"), 3008);
+				if (!Pushes.ContainsKey(o.Guid)) Pushes[o.Guid] = new List<Dictionary<string, string>>();
+				Pushes[o.Guid].Add(new Dictionary<string, string> { ["title"] = F("title"), ["desc"] = F("desc"), ["payload"] = F("payload") });
 				return new JsonObject();
 			}
 			case "ranklist": {

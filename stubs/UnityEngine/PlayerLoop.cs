@@ -345,11 +345,13 @@ namespace UnityEngine {
 				if (!g.destroyed && g.transformComponent.parentTransform == null && !g.keepOnLoad) DestroyNow(g);
 			KeyValuePair<int, Action> level;
 			bool known = levels.TryGetValue(name, out level);
+			bool first = Application.loadedLevelName.Length == 0;
 			Application.loadedLevelName = name;
 			Application.loadedLevel = known ? level.Key : -1;
 			Log("Level loaded: " + name);
 			if (known && level.Value != null) Build(level.Value);
-			Broadcast("OnLevelWasLoaded", Application.loadedLevel);
+			// As in Unity, the level the program starts with gets no OnLevelWasLoaded.
+			if (!first) Broadcast("OnLevelWasLoaded", Application.loadedLevel);
 			op.isDone = true;
 		}
 	}

@@ -28,11 +28,14 @@ public class AccountTests : SceneTest {
 	/// <summary>An account registered and logged in through the client, as a first start would leave it.</summary>
 	static void NewAccount() {
 		Launch();
-		Register(Mail, Pwd, Pwd);
-		Assert.True(PlayerLoop.RunUntil(() => lm.LoginState && sm.curscenename == "HomePage"));
+		SignUp(Mail, Pwd);
 	}
 
 	static string NoReplyText() { return Popup<PW_NoReply>().messagetext.text; }
+	static bool NoReplyShows(string text) {
+		PW_NoReply shown = UnityEngine.Object.FindObjectOfType<PW_NoReply>();
+		return shown != null && shown.messagetext.text == text;
+	}
 
 	[Fact]
 	public void RegisterCreatesTheAccountAndLogsItIn() {
@@ -81,8 +84,7 @@ public class AccountTests : SceneTest {
 		Assert.Equal("邮箱格式不正确", NoReplyText());
 		Assert.Empty(Api.Received("signin"));
 		LogIn(Mail, Pwd);
-		Assert.True(PlayerLoop.RunUntil(() => Api.Received("signin").Count == 1 && UnityEngine.Object.FindObjectOfType<PW_NoReply>() != null));
-		Assert.Equal("用户不存在", NoReplyText());
+		Assert.True(PlayerLoop.RunUntil(() => NoReplyShows("用户不存在")));
 		Assert.False(lm.LoginState);
 	}
 
@@ -123,9 +125,8 @@ public class AccountTests : SceneTest {
 		PW_Choice ask = Popup<PW_Choice>();
 		Assert.Equal("请在注册\n邮箱内确认密码更新", ask.messagetext.text);
 		ask.Choose(1);
-		Assert.True(PlayerLoop.RunUntil(() => Api.Received("resetuserpwd").Count == 1 && UnityEngine.Object.FindObjectOfType<PW_NoReply>() != null));
+		Assert.True(PlayerLoop.RunUntil(() => NoReplyShows("邮件已发送")));
 		Assert.Equal(Mail, Api.Received("resetuserpwd")[0]["username"]);
-		Assert.Equal("邮件已发送", NoReplyText());
 	}
 
 	[Fact]

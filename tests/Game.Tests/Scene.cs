@@ -37,6 +37,18 @@ public abstract class SceneTest : IDisposable {
 		Launch();
 	}
 
+	/// <summary>Signs up through the register page (which logs in) and waits for the home page.</summary>
+	protected static void SignUp(string mail, string pwd = "secret1") {
+		LoginManager lm = LoginManager.GetInstance();
+		SceneManager.GetInstance().ToRegisterPage();
+		lm.WriteUsername(mail);
+		lm.WritePassword(pwd);
+		lm.WriteEnsureword(pwd);
+		lm.accept = true;
+		lm.Register();
+		Assert.True(PlayerLoop.RunUntil(() => lm.LoginState && SceneManager.GetInstance().curscenename == "HomePage"));
+	}
+
 	/// <summary>The window a popup shows, once it is up.</summary>
 	protected static T Popup<T>() where T : PopWindow {
 		T window = UnityEngine.Object.FindObjectOfType<T>();
