@@ -39,7 +39,7 @@ public class OnSceneStart : MonoBehaviour {
 			sm.RefreshRegisterPage();
 			break;
 		case "challengepage":
-			sm.RefreshChallengePage();
+			sm.RefreshChallengerPage();
 			break;
 		case "chatpage":
 			// Chat and message pages share a view; this flag picks chat.

@@ -22,6 +22,10 @@ public class SceneManager : MonoBehaviour
 	public string beginpkscene;
 	public string begintraining;
     private bool MainPage = false;
+	/// <summary>
+	/// The chat and message pages share a view: true shows the chat.
+	/// </summary>
+	public bool chatormail;
 
 	/// <summary>
 	/// Holds a static dictionary that is not touched in this file.
@@ -637,6 +641,12 @@ public class SceneManager : MonoBehaviour
 	public void RefreshChallengerPage()
 	{
 		lgmanager.GetPKChallenge ();
+	}
+
+	public void RefreshChatPage()
+	{
+		JsonData chatpage = new JsonData ();
+		BroadcastManager.GetInstance().BroadCast("ChatPage", chatpage);
 	}
 
 	public void CloseHomeScene()
