@@ -37,6 +37,11 @@ namespace UnityEngine {
 		}
 
 		void Send(HttpRequestMessage req) {
+			if (req.RequestUri.IsFile) {
+				try { body = System.IO.File.ReadAllBytes(req.RequestUri.LocalPath); } catch (Exception e) { failure = e.Message; }
+				done = true;
+				return;
+			}
 			Interlocked.Increment(ref PlayerLoop.pendingRequests);
 			int generation = PlayerLoop.generation;
 			Task.Run(async () => {
