@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public static class StartScene {
 	/// <summary>APITool's host: the client calls http://dev.&lt;host&gt;/api/&lt;name&gt;.</summary>
 	public const string ApiHost = "api.gameserver.example";
-	public const string FirstLevel = "Launch", MenuLevel = "MainPage";
+	public const string FirstLevel = "Launch", MenuLevel = "MainPage", TrainingLevel = "TrainingScene";
 
 	public static readonly string[] Pages = {
 		"HomePage", "LoginPage", "RegisterPage", "SettingPage", "ForgetPasswordPage", "UpdatePasswordPage",
@@ -18,6 +18,23 @@ public static class StartScene {
 	public static void RegisterLevels() {
 		PlayerLoop.RegisterLevel(FirstLevel, 0, Build);
 		PlayerLoop.RegisterLevel(MenuLevel, 1, null);
+		PlayerLoop.RegisterLevel(TrainingLevel, 4, BuildTraining);
+	}
+
+	/// <summary>The training scene: the practice page (its start button starts the game) and the result page.
+	/// The game prefabs Prefabs/GamePrefabs/&lt;gmid&gt; and their guides are the host's to register.</summary>
+	public static void BuildTraining() {
+		new GameObject("Main Camera", typeof(Camera));
+		Transform canvas = Host.UI("TrainingCanvas", null, typeof(Canvas)).transform;
+		Host.UI<Text>("traintitle", canvas);
+		Host.UI("Sav", canvas);
+		TrainController train = Host.Script<TrainController>("TrainPage", canvas);
+		train.button.gameObject.AddComponent<Image>();
+		Host.UI<Text>("Text", train.button.transform);
+		train.button.onClick.AddListener(train.startTraining);
+		Host.Script<TimeUpController>("TimeUp", canvas);
+		Host.Set(Host.UI<FlashImageController>("Flash", canvas), "flashImage", train.flashImage);
+		Host.Script<TrainResultController>("TrainResult", canvas);
 	}
 
 	/// <summary>The first scene's objects.</summary>

@@ -84,7 +84,7 @@ public class ClickAddition : MonoBehaviour
         for (int i = 0; i < values.Count; i++)
         {
             // "pos" is 1-based while prefabsList is 0-based, e.g. pos 5 is prefabsList[4].
-            gm.prefabsList[(int)values[i]["pos"] - 1].GetComponent<SquareManager>().setSquareActive(true, true, false);
+            gm.prefabsList[(int)values[i]["pos"] - 1].GetComponent<SquareManager>().setSquareActive(true, true, true);
             gm.prefabsList[(int)values[i]["pos"] - 1].GetComponent<SquareManager>().setText(45, ((int)values[i]["num"]).ToString());
             gm.prefabsList[(int)values[i]["pos"] - 1].GetComponent<SquareManager>().setBackgroundColor(255, 255, 255, 255);
             gm.prefabsList[(int)values[i]["pos"] - 1].GetComponent<SquareManager>().setTextColor(82, 204, 215, 255);

@@ -112,4 +112,32 @@ public class CreateQuestions : MonoBehaviour {
     {
         return gridManager.createQuestionForAquaria(level, questionsCount).questions;
     }
+
+    public List<GridManagerNew.Question> randomQuestionsForBomb(int level, int questionsCount)
+    {
+        return gridManager.createQuestionForBomb(level, questionsCount).questions;
+    }
+
+    public List<GridManagerNew.Question> randomQuestionsForNomCat(int level, int questionsCount)
+    {
+        return gridManager.createQuestionForNomCat(level, questionsCount).questions;
+    }
+
+    public List<GridManagerNew.Question> randomQuestionsForOneBack(int level, int questionsCount)
+    {
+        return gridManager.createQuestionForOneBack(level, questionsCount).questions;
+    }
+
+    public List<GridManagerNew.Question> randomQuestionsForUniqueSymbols(int level, int questionsCount)
+    {
+        return gridManager.createQuestionForUniqueSymbols(level, questionsCount).questions;
+    }
+
+    /// <summary>
+    /// The fruit game reads one question whose data2 holds all its pictures.
+    /// </summary>
+    public GridManagerNew.Question randomQuestionsForFruit(int level, int questionsCount)
+    {
+        return gridManager.createQuestionForFruit(level, questionsCount).questions[0];
+    }
 }

@@ -106,6 +106,16 @@ public class GridManager : MonoBehaviour
     }
 
     /// <summary>
+    /// Card grids: cells of the given width and height instead of squares.
+    /// </summary>
+    public void setGrid(int row, int col, bool fixedSize, float width, float height)
+    {
+        setGrid(row, col);
+        if (fixedSize)
+            glg.cellSize = new Vector2(width, height);
+    }
+
+    /// <summary>
     /// Adds row squares to a vertical layout; setIndex reads prefabsList[i], which matches the new
     /// object only when the list starts empty.
     /// </summary>

@@ -17,6 +17,13 @@ public class SquareManager : MonoBehaviour {
 
     public event PositionClickEventHandler onPositionClick;
 
+    // Card games also want the picture index the square carries.
+    public int Index { get; set; }
+
+    public delegate void PositionIndexClickEventHandler(int pos, int index);
+
+    public event PositionIndexClickEventHandler onPositionClickWithIndex;
+
     private Text squareText;
     private Image squareImage;
     private Button squareButton;
@@ -77,6 +84,8 @@ public class SquareManager : MonoBehaviour {
     {
         if (canPointDown && onPositionClick != null)
             onPositionClick(position);
+        if (canPointDown && onPositionClickWithIndex != null)
+            onPositionClickWithIndex(position, Index);
     }
 
     public void setIndex(int pos)
@@ -119,6 +128,12 @@ public class SquareManager : MonoBehaviour {
     public void setBackgroundColor(byte r, byte g, byte b, byte a)
     {
         squareImage.color = new Color32(r, g, b, a);
+    }
+
+    // A hidden image takes no taps.
+    public void setSquareActive(bool text, bool image)
+    {
+        setSquareActive(text, image, image);
     }
 
     public void setSquareActive(bool text, bool image, bool button)

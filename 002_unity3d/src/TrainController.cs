@@ -107,8 +107,8 @@ public class TrainController : MonoBehaviour {
             JsonData temp = JsonMapper.ToObject(data);
             trainQuestions = temp["result"]["game"];
             rules = Global.GameList[PlayerPrefs.GetString("trainID")]["rules"];
-            // The difficulty multiplier is read from the response, with 1 passed as the fallback.
-            diffv = Global.convert(temp["result"]["game"]["diffv"],1);
+            // The difficulty multiplier is read from the response as a float, with 1 as the fallback.
+            diffv = Global.convert(temp["result"]["game"]["diffv"],1f);
             
             Utils.print(LogLevel.DEBUG,"获取训练题目：{0}  Rules: {1}  Diffv: {2}", data, rules.ToJson(), diffv);
         }

@@ -44,13 +44,12 @@ namespace GameServer {
 		static readonly string[] Abilities = { "speed", "memory", "calc", "psolving", "flexi", "focus" };
 		static readonly string[] LevelNames = { "新手", "学徒", "见习", "入门", "进阶", "熟练", "精通", "大师", "宗师", "传奇" };
 		static readonly int[] LevelExp = { 0, 100, 300, 600, 1000, 1500, 2100, 2800, 3600, 4500 };
-		// gmid, name, ability index, points for a correct / wrong answer.
-		static readonly (string Id, string Name, int Ability, int Correct, int Wrong)[] GameList = {
-			("1004", "旋转记忆", 1, 20, -15), ("1008", "石头剪刀布", 4, 20, -15), ("1010", "符号填空", 2, 20, -15),
-			("1011", "快速计算", 2, 20, -15), ("1013", "开心眼镜", 4, 20, -15), ("1021", "射箭", 0, 20, -15),
-			("1023", "数鱼", 5, 20, -15), ("1026", "一步回溯", 1, 20, -15), ("1027", "独一无二", 5, 20, -15),
-			("1028", "水果分类", 3, 20, -15), ("1033", "翻牌", 1, 20, -15), ("1035", "吃货", 1, 20, -15),
-		};
+		// gmid, name, ability index, points for a correct / wrong answer: the client's GameList.txt.
+		static readonly (string Id, string Name, int Ability, int Correct, int Wrong)[] GameList =
+			("顺序点击 1,逆序点击 1,记忆矩阵 1,旋转记忆 1,立体旋转记忆 1,颜色计数 5,数字比较 2,石头剪刀布 4,数字排序 0,符号填空 2,快速计算 2,箭头 4,"
+			+ "开心眼镜 4,放风筝 4,真假颜色 5,不踩白块 0,猫狗吃食 5,红绿灯 0,等式比较 2,旋转小球 1,射箭 0,摇一摇 0,数鱼 5,捉蝴蝶 0,点击加法 2,"
+			+ "一步回溯 1,独一无二 5,水果分类 3,燃烧的时钟 0,配对 1,麻将排序 3,双球杂耍 5,翻牌 1,弹球 0,吃货 1").Split(',')
+			.Select((g, i) => ((1001 + i).ToString(), g.Split(' ')[0], int.Parse(g.Split(' ')[1]), 20, -15)).ToArray();
 
 		public static void Reset() {
 			lock (gate) {
@@ -326,20 +325,46 @@ namespace GameServer {
 			var r = new Random((int.TryParse(gmid, out var n) ? n : 0) * 100 + level);
 			var qs = new JsonArray();
 			int target = r.Next(7), type = r.Next(2);
-			if (gmid != "1033" && gmid != "1035" && GameList.Any(g => g.Id == gmid))
-				for (int i = 0; i < 40; i++) qs.Add(Question(gmid, r, target, type));
+			// Games that make their own questions get none.
+			for (JsonNode q; qs.Count < 40 && (q = Question(gmid, r, level, target, type, qs.LastOrDefault())) != null;) qs.Add(q);
 			return new JsonObject { ["gmid"] = gmid, ["level"] = level, ["diffv"] = D(1 + 0.1 * (level - 1)), ["questions"] = qs };
 		}
 
-		static JsonNode Question(string gmid, Random r, int target, int type) {
+		static JsonNode Question(string gmid, Random r, int level, int target, int type, JsonNode prev) {
 			JsonArray A(IEnumerable<int> v) => new JsonArray(v.Select(x => (JsonNode)x).ToArray());
 			int[] Shuffle(IEnumerable<int> v) => v.OrderBy(_ => r.Next()).ToArray();
+			int side = 3 + (level - 1) / 4, count = Math.Min(2 + level, side * side - 1);
+			JsonArray Cells() => A(Shuffle(Enumerable.Range(0, side * side)).Take(count));
 			switch (gmid) {
-			case "1004": {
-				int side = 3 + r.Next(2), count = 3 + r.Next(2);
-				return new JsonObject { ["row"] = side, ["col"] = side, ["count"] = count, ["showtime"] = 1500, ["times"] = 1, ["axis"] = new JsonArray("z"),
-					["rotatetime"] = 1000, ["rotate"] = A(new[] { new[] { 90, -90, 180 }[r.Next(3)] }), ["data"] = A(Shuffle(Enumerable.Range(0, side * side)).Take(count)) };
+			case "1001": case "1002": case "1003":
+				return new JsonObject { ["row"] = side, ["col"] = side, ["count"] = count, ["showtime"] = 1500, ["data"] = Cells() };
+			case "1004": case "1005": {	// 1004 turns in the plane only
+				var axes = Enumerable.Range(0, 1 + r.Next(2)).Select(_ => gmid == "1004" ? "z" : "xyz"[r.Next(3)].ToString()).ToArray();
+				return new JsonObject { ["row"] = side, ["col"] = side, ["count"] = count, ["showtime"] = 1500, ["times"] = axes.Length, ["axis"] = new JsonArray(axes.Select(x => (JsonNode)x).ToArray()),
+					["rotatetime"] = 1000, ["rotate"] = A(axes.Select(x => x == "z" ? new[] { 90, -90, 180 }[r.Next(3)] : 180)), ["data"] = Cells() };
 			}
+			case "1006":
+				while (true) {
+					int[] cells = Enumerable.Range(0, side * side).Select(_ => 1 + r.Next(Math.Min(2 + level / 2, 6))).ToArray();
+					var most = cells.GroupBy(c => c).OrderByDescending(g => g.Count()).ToArray();
+					if (most.Length == 1 || most[0].Count() > most[1].Count()) return new JsonObject { ["row"] = side, ["col"] = side, ["max"] = most[0].Key, ["data"] = A(cells) };
+				}
+			case "1007":
+				return prev != null && r.Next(3) == 0 ? prev.DeepClone() : r.Next(10 + 5 * level);
+			case "1009": {
+				int[] pos = Shuffle(Enumerable.Range(1, side * side)), val = Shuffle(Enumerable.Range(1, 10 + 10 * level));
+				return new JsonObject { ["row"] = side, ["col"] = side, ["asc"] = r.Next(2), ["count"] = count,
+					["data"] = new JsonArray(Enumerable.Range(0, count).Select(i => (JsonNode)new JsonObject { ["pos"] = pos[i], ["val"] = val[i] }).ToArray()) };
+			}
+			case "1014":
+				return new JsonObject { ["color"] = r.Next(2), ["point"] = 1 + r.Next(4), ["direction"] = 1 + r.Next(4) };
+			case "1017":
+				return new JsonArray(Enumerable.Range(0, 2 + r.Next(2)).Select(_ => (JsonNode)new JsonObject { ["type1"] = r.Next(2), ["type2"] = r.Next(2), ["vel"] = D(3), ["waittime"] = D(1.5) }).ToArray());
+			case "1020":
+				return new JsonObject { ["fade"] = level > 4 && r.Next(2) == 0, ["rotate"] = level > 2 && r.Next(2) == 0, ["rotateangle"] = 60 * r.Next(-5, 6), ["dir"] = 2 * r.Next(2) - 1,
+					["vel"] = 30 + 5 * level, ["fadetime"] = D(0.8), ["data"] = A(Shuffle(Enumerable.Range(0, 6)).Take(2 + r.Next(2))) };
+			case "1022":
+				return new JsonObject { ["type"] = 1 + r.Next(7), ["countdowntime"] = D(3) };
 			case "1008": {
 				int q = 1 + r.Next(3), win = r.Next(2), answer = win == 1 ? (q == 1 ? 3 : q - 1) : (q == 3 ? 1 : q + 1);
 				var c = Shuffle(new[] { 1, 2, 3 });
@@ -360,8 +385,8 @@ namespace GameServer {
 				return new JsonObject { ["data"] = new JsonObject { ["express"] = a + "+" + b, ["answer"] = sum, ["options"] = A(Shuffle(choices)) } };
 			}
 			case "1013": {
-				int girl = r.Next(2);
-				return new JsonObject { ["type"] = r.Next(2), ["answer"] = r.Next(2), ["index1"] = r.Next(2), ["index2"] = r.Next(2), ["girlindex"] = girl, ["boyindex"] = 1 - girl };
+				int girl = r.Next(2), t = r.Next(2), i1 = r.Next(2), i2 = r.Next(2);
+				return new JsonObject { ["type"] = t, ["answer"] = t == 0 ? i1 : i2, ["index1"] = i1, ["index2"] = i2, ["girlindex"] = girl, ["boyindex"] = 1 - girl };
 			}
 			case "1021":
 				return new JsonObject { ["color"] = r.Next(2), ["dir"] = r.Next(2), ["vel"] = D(1 + r.Next(5) / 10.0) };
