@@ -12,7 +12,7 @@ public static class StartScene {
 	public static readonly string[] Pages = {
 		"HomePage", "LoginPage", "RegisterPage", "SettingPage", "ForgetPasswordPage", "UpdatePasswordPage",
 		"PersonalPage", "FriendPage", "MessagePage", "RankPage", "GradePage", "TrainPage", "GamesPage",
-		"StatisticPage", "FeedBackPage", "QuitPage", "ChallengerPage"
+		"StatisticPage", "FeedBackPage", "QuitPage", "ChallengerPage", "AssessmentPage"
 	};
 
 	public static void RegisterLevels() {

@@ -91,6 +91,8 @@ public class APITool : MonoBehaviour {
 		Submitsurvey = 48,
 
 		Push = 49,
+
+		Uploadassessmentdata = 50,
 	}
 
 	void Awake() {
@@ -176,6 +178,8 @@ public class APITool : MonoBehaviour {
 
 
 		apiMap.Add(APIType.Push, "notify");
+
+		apiMap.Add(APIType.Uploadassessmentdata, "uploadassessmentdata");
 	}
 
 	public void SetErrorCallback(ErrorCallback callback) {
@@ -491,6 +495,21 @@ public class APITool : MonoBehaviour {
 		data["json"] = uploaddata.ToJson();
 			
 		UploaddataAPI(data, callback);
+	}
+
+	//upload assessment data to server
+	public void UploadAssessmentData(string username, JsonData uploaddata, DataCallback callback){
+
+		if(isEmptyHost()){
+			return;
+		}
+
+		JsonData data = new JsonData();
+
+		data["username"] = username;
+		data["json"] = uploaddata.ToJson();
+
+		UploadAssessmentDataAPI(data, callback);
 	}
 
 	public void SendPKLog(JsonData pklogdata, DataCallback callback){
@@ -917,6 +936,12 @@ public class APITool : MonoBehaviour {
 
 	private void UploaddataAPI(JsonData data, DataCallback callback){
 		StartThread(APIType.Uploaddata, _host, data, 0, delegate(string rc, long t) {
+			if(callback != null) callback(rc, Utils.getToken());
+		});
+	}
+
+	private void UploadAssessmentDataAPI(JsonData data, DataCallback callback){
+		StartThread(APIType.Uploadassessmentdata, _host, data, 0, delegate(string rc, long t) {
 			if(callback != null) callback(rc, Utils.getToken());
 		});
 	}

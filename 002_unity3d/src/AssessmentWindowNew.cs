@@ -66,8 +66,7 @@ public class AssessmentWindowNew : MonoBehaviour
             SetOrignalShowGender();
         }
 
-        // Start and Show check only gender and age. ChooseGender and EditAges also require
-        // SubjectID before enabling entry.
+        // Entry needs a gender and an age.
         if (PlayerPrefs.HasKey("AssessTesterGender") && PlayerPrefs.HasKey("AssessTesterAges"))
         {
             enterbtn.interactable = true;
@@ -134,7 +133,7 @@ public class AssessmentWindowNew : MonoBehaviour
             GenderFemale.sprite = femalelight;
             PlayerPrefs.SetString("AssessTesterGender", "female");
         }
-        if (PlayerPrefs.HasKey("SubjectID") && PlayerPrefs.HasKey("AssessTesterGender") && PlayerPrefs.HasKey("AssessTesterAges"))
+        if (PlayerPrefs.HasKey("AssessTesterGender") && PlayerPrefs.HasKey("AssessTesterAges"))
         {
             enterbtn.interactable = true;
         }
@@ -152,14 +151,14 @@ public class AssessmentWindowNew : MonoBehaviour
     {
     }
     /// <summary>
-    /// int.Parse throws on text that is empty or not a number, and then no age is saved. The age is
-    /// stored as a string, while StartTest reads it with GetInt.
+    /// int.Parse throws on text that is empty or not a number, and then no age is saved. The assessment
+    /// controllers read the age with GetInt.
     /// </summary>
     public void EditAges(string a)
     {
         int age = int.Parse(a);
-        PlayerPrefs.SetString("AssessTesterAges", age.ToString());
-        if (PlayerPrefs.HasKey("SubjectID") && PlayerPrefs.HasKey("AssessTesterGender") && PlayerPrefs.HasKey("AssessTesterAges"))
+        PlayerPrefs.SetInt("AssessTesterAges", age);
+        if (PlayerPrefs.HasKey("AssessTesterGender") && PlayerPrefs.HasKey("AssessTesterAges"))
         {
             enterbtn.interactable = true;
         }

@@ -103,14 +103,14 @@ public static class Global
 		return (T)Convert.ChangeType(d, typeof(T), CultureInfo.InvariantCulture);
 	}
 
-	// Lists are stored as comma-separated text
+	// Lists are stored as text separated by ';' (the form of PassVisualSearchController's fixed answers)
 	public static string ArrayToString<T>(List<T> list)
 	{
 		StringBuilder sb = new StringBuilder();
 		for (int i = 0; i < list.Count; i++)
 		{
 			if (i > 0)
-				sb.Append(',');
+				sb.Append(';');
 			sb.Append(list[i]);
 		}
 		return sb.ToString();
@@ -120,7 +120,7 @@ public static class Global
 	{
 		if (string.IsNullOrEmpty(str))
 			return new List<string>();
-		return new List<string>(str.Split(','));
+		return new List<string>(str.Split(';'));
 	}
 
 	public static List<int> StringArrayToIntArray(List<string> list)

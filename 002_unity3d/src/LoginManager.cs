@@ -933,6 +933,12 @@ public class LoginManager : MonoBehaviour {
         PKAPIManager.GetInstance().UploadData(uploaddata);
     }
 
+    // 上传测评数据
+    public void UploadAssessmentData(JsonData data, APITool.DataCallback callback)
+    {
+        APITool.GetInstance().UploadAssessmentData(user.username, data, callback);
+    }
+
     // 保存一次游戏数据信息
     public void SendPKLog(JsonData pklogdata)
     {

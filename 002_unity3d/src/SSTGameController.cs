@@ -482,6 +482,7 @@ public class SSTGameController : AssessmentTest
 	{
 
 		trialnumber=(int)data["trialnumber"];
+		restartedtrial="no";
 
 		//wait for user response
 

@@ -488,6 +488,11 @@ public class SceneManager : MonoBehaviour
 		RefreshQuitPage ();
 	}
 
+	public void ToAssessmentPage()
+	{
+		GoToPage ("AssessmentPage");
+	}
+
 	public void ToChallengerPage(BaseEventData e)
 	{
 		ToChallengerPage ();

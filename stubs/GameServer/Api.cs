@@ -37,6 +37,7 @@ namespace GameServer {
 		static Dictionary<string, string> names = new Dictionary<string, string>(), tokens = new Dictionary<string, string>(), codes = new Dictionary<string, string>(), oauth = new Dictionary<string, string>();
 		static List<Upload> uploads = new List<Upload>();
 		static List<PkLog> logs = new List<PkLog>();
+		static List<KeyValuePair<string, double>> assessments = new List<KeyValuePair<string, double>>();
 		static Dictionary<string, List<Dictionary<string, string>>> received = new Dictionary<string, List<Dictionary<string, string>>>();
 		static int counter;
 
@@ -55,7 +56,7 @@ namespace GameServer {
 		public static void Reset() {
 			lock (gate) {
 				users.Clear(); names.Clear(); tokens.Clear(); codes.Clear(); oauth.Clear();
-				uploads.Clear(); logs.Clear(); received.Clear(); counter = 0;
+				uploads.Clear(); logs.Clear(); assessments.Clear(); received.Clear(); counter = 0;
 				LatestVersion = null; ForceUpgrade = false; Delay = TimeSpan.Zero;
 			}
 		}
@@ -223,6 +224,16 @@ namespace GameServer {
 				uploads.Add(up);
 				Gain(u, up.Gmid, (int)up.Score);
 				return new JsonObject();
+			}
+			case "uploadassessmentdata": {
+				// A tester's result (signed in or not), kept by test; the answer is the share of the test's results not above it.
+				JsonObject j;
+				try { j = JsonNode.Parse(F("json")) as JsonObject; } catch (JsonException) { j = null; }
+				if (j == null || j["assessmentid"] == null) throw new Fail(3001);
+				string id = Str(j["assessmentid"]); double score = Num(j["score"]);
+				assessments.Add(new KeyValuePair<string, double>(id, score));
+				var same = assessments.Where(a => a.Key == id).ToList();
+				return new JsonObject { ["percentage"] = D(same.Count(a => a.Value <= score) / (double)same.Count) };
 			}
 			case "maxscore": {
 				var u = Me(); string gm = GmidOf(F("gmid"));
