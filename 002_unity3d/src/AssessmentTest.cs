@@ -8,7 +8,7 @@ using LitJson;
 /// 测评基类：the level's test controller. Start lets the test set itself up (SpecialSceneInit) and runs
 /// StartTest, which plays the blocks (CreatQuestion, ShowQuestion, ShowSingleQuestion), uploads the
 /// answers and fills the result panel; the server's answer (ResultCallback) gives the percentage of
-/// testers scoring lower. The answer buttons set choosed.
+/// testers scoring no higher. The answer buttons set choosed.
 /// </summary>
 public abstract class AssessmentTest : MonoBehaviour
 {
@@ -101,7 +101,7 @@ public abstract class AssessmentTest : MonoBehaviour
 
 	/// <summary>
 	/// uploadassessmentdata reply: {error, result:{percentage}}, the share (0..1) of the kept results of
-	/// this test that scored lower.
+	/// this test that scored no higher.
 	/// </summary>
 	protected void ResultCallback(string data, long token)
 	{

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GameServer;
 using LitJson;
 using UnityEngine;
@@ -246,14 +247,40 @@ public class AssessmentTests : SceneTest {
 		Finish(c, id, (targets * 100f / (targets + (targets - 1) / 3)).ToString("F1") + "%");
 	}
 
+	/// <summary>The matrix level: 9 figure areas, 6 choice buttons and the line figures' points.</summary>
+	static void Matrix(PassMatrixController t) {
+		t.cells.AddRange(Children<Image>(t.GamePanel.transform, 9).Select(i => i.rectTransform));
+		t.choices.AddRange(Children<Image>(t.GamePanel.transform, 6, typeof(Button)).Select(i => i.rectTransform));
+		for (int i = 0; i < 7; i++)
+			Host.Set(t, "posline" + i, Enumerable.Range(0, i < 5 ? 3 : (i == 5 ? 8 : 40)).Select(p => new Vector2(p % 3 / 2f, p % 2)).ToArray());
+	}
+
+	static List<int> Ints(JsonData list) { return Global.StringArrayToIntArray(Global.StringToArray(list.ToString())); }
+
+	[Fact]
+	public void EachMatrixPuzzlesRowsFollowOneRuleThatOneChoiceContinues() {
+		Launch();
+		PassMatrixController c = null;
+		PlayerLoop.Build(() => Matrix(c = Host.Script<PassMatrixController>("Matrix", null)));
+		MethodInfo effect = typeof(PassMatrixController).GetMethod("ChangeEffect", BindingFlags.NonPublic | BindingFlags.Instance);
+		for (int id = 1; id <= 27; id++) {
+			JsonData q = c.CreatQuestion(1, id)["question"][0];
+			List<int> rule = (string)q["rule"] == "none" ? null : Ints(q["rule"]);
+			List<string> choices = Enumerable.Range(0, 6).Select(i => (string)q["choices"][i]).ToList();
+			List<string> cells = Enumerable.Range(0, 8).Select(i => (string)q["matrix"][i]).Append(choices[(int)q["answer"]]).ToList();
+			Assert.Equal(6, choices.Distinct().Count());
+			for (int i = 0; i < 9; i++) {
+				if (i % 3 == 0) continue;
+				List<int> next = Ints(cells[i - 1]).Select(v => rule == null ? v : rule[v]).ToList();
+				foreach (int m in Ints(q["modes"])) next = (List<int>)effect.Invoke(c, new object[] { next, m });
+				Assert.Equal(cells[i], Global.ArrayToString(next));
+			}
+		}
+	}
+
 	[Fact]
 	public void MatrixPuzzlesScoreTheRightChoices() {
-		PassMatrixController c = Enter<PassMatrixController>(t => {
-			t.cells.AddRange(Children<Image>(t.GamePanel.transform, 9).Select(i => i.rectTransform));
-			t.choices.AddRange(Children<Image>(t.GamePanel.transform, 6, typeof(Button)).Select(i => i.rectTransform));
-			for (int i = 0; i < 7; i++)
-				Host.Set(t, "posline" + i, Enumerable.Range(0, i < 5 ? 3 : (i == 5 ? 8 : 40)).Select(p => new Vector2(p % 3 / 2f, p % 2)).ToArray());
-		});
+		PassMatrixController c = Enter<PassMatrixController>(Matrix);
 		Tester(c, 300, n => {
 			int right = (int)Host.Get<JsonData>(c, "CurrentQuestion")["question"][0]["answer"];
 			c.choosed = n % 4 == 3 ? (right + 1) % 6 : right;
