@@ -45,6 +45,7 @@ public static class StartScene {
 
 		GameObject menu = Host.UI("MenuPageCanvas", null, typeof(Canvas), typeof(DonotDestroy), typeof(Menuroot));
 		((RectTransform)menu.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+		Host.Objects(menu.AddComponent<MainPageAnimation>());
 		foreach (string page in Pages) Page(page, menu.transform);
 		Host.UI<GuidePageControler>("GuidePage", menu.transform);
 		new GameObject("Main Camera", typeof(Camera));

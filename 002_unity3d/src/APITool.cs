@@ -91,6 +91,9 @@ public class APITool : MonoBehaviour {
 		Submitsurvey = 48,
 
 		Push = 49,
+
+		Getuserinboxmsg = 50,
+		Senduserinboxmsg = 51,
 	}
 
 	void Awake() {
@@ -176,6 +179,10 @@ public class APITool : MonoBehaviour {
 
 
 		apiMap.Add(APIType.Push, "notify");
+
+		//chat
+		apiMap.Add(APIType.Getuserinboxmsg, "getuserinboxmsg");
+		apiMap.Add(APIType.Senduserinboxmsg, "senduserinboxmsg");
 	}
 
 	public void SetErrorCallback(ErrorCallback callback) {
@@ -746,6 +753,22 @@ public class APITool : MonoBehaviour {
 		PushAPI(data,callback);
 	}
 
+	public void GetUserInboxMsg(JsonData data, DataCallback callback) {
+		if(isEmptyHost()){
+			return;
+		}
+
+		GetUserInboxMsgAPI(data,callback);
+	}
+
+	public void SendUserInboxMsg(JsonData data, DataCallback callback) {
+		if(isEmptyHost()){
+			return;
+		}
+
+		SendUserInboxMsgAPI(data,callback);
+	}
+
 	public string GetHost() {
 		return _host;
 	}
@@ -1071,6 +1094,18 @@ public class APITool : MonoBehaviour {
 
 	private void PushAPI(JsonData data, DataCallback callback){
 		StartThread(APIType.Push, _host, data, 0, delegate(string rc, long t) {
+			if(callback != null) callback(rc, Utils.getToken());
+		});
+	}
+
+	private void GetUserInboxMsgAPI(JsonData data, DataCallback callback){
+		StartThread(APIType.Getuserinboxmsg, _host, data, 0, delegate(string rc, long t) {
+			if(callback != null) callback(rc, Utils.getToken());
+		});
+	}
+
+	private void SendUserInboxMsgAPI(JsonData data, DataCallback callback){
+		StartThread(APIType.Senduserinboxmsg, _host, data, 0, delegate(string rc, long t) {
 			if(callback != null) callback(rc, Utils.getToken());
 		});
 	}

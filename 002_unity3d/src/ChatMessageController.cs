@@ -179,7 +179,11 @@ public class ChatMessageController : MonoBehaviour
 	public void AddMsgInList(JsonData data)
 	{
 		JsonData json = new JsonData ();
-		json ["msg"] = mymessage;
+		// The list shows a message from these fields, as the stored ones carry them.
+		json ["message"] = mymessage;
+		json ["username"] = LoginManager.GetInstance ().user.username;
+		json ["userinfo"] = new JsonData ();
+		json ["userinfo"] ["headimguri"] = LoginManager.GetInstance ().user.headimguri;
 		json ["time"] = data ["timestamp"];
 		json["msgid"] = data ["msgid"] ["msgid"];
 		// The sender flag is worked out from how the two guids order as strings.

@@ -14,6 +14,9 @@ public class ChatMessageList : MonoBehaviour {
 	public delegate void ClickEvent(int index);
 	public delegate void DeleteEvent(int index);
 	public event LoadForeMessage loadForeMessage;
+	//聊天: 顶部下拉加载更早的消息, 底部上拉加载新消息
+	public event LoadForeMessage loadOldMessage;
+	public event LoadForeMessage loadNewMessage;
 	public event ClickEvent OnClick;
 	public event DeleteEvent OnDelete;
 	
@@ -437,6 +440,22 @@ public class ChatMessageList : MonoBehaviour {
 		{
 			loadForeMessage();
 		}
+		if (loadOldMessage != null)
+		{
+			loadOldMessage();
+		}
+	}
+	/// <summary>
+	/// 清空聊天界面: removes every message and time label and starts the layout again
+	/// </summary>
+	public void DeleteChatUI(){
+		for (int i = 0; i < MessagePrefabUIs.Count; i++){
+			Destroy(MessagePrefabUIs[i].gameObject);
+		}
+		MessagePrefabUIs.Clear();
+		datalist.Clear();
+		slideoffset = 0;
+		maxuipos = 0;
 	}
 	public void DoClick(int index){
 		if (OnClick != null)
@@ -523,6 +542,10 @@ public class ChatMessageList : MonoBehaviour {
 		if(slideoffset + tran.rect.height - maxuipos >= refreshObj.GetComponent<RectTransform>().rect.height)
 		{
 			DoLoadForeMessage();
+		}
+		else if(-slideoffset - Mathf.Max(tran.rect.height - maxuipos, 0) >= refreshObj.GetComponent<RectTransform>().rect.height && loadNewMessage != null)
+		{
+			loadNewMessage();
 		}
 		
 		while (Mathf.Abs(myvalue) < Mathf.Abs(value))

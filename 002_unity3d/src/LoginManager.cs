@@ -1253,6 +1253,56 @@ public class LoginManager : MonoBehaviour {
         yield return null;
     }
 
+    // 与某个用户的聊天消息: the page before time (newest first), for ChatMessageController
+    void GetUserInboxMsgCallback(string data, long token)
+    {
+        JsonData js = JsonMapper.ToObject(data);
+
+        if ((int)js["error"] == 0)
+        {
+            BroadcastManager.GetInstance().BroadCast("ChatMessage", js["result"]);
+        }
+        else
+        {
+            PopupManager.GetInstance().PopupMessage("GetUserInboxMsg", "获取聊天消息失败");
+        }
+    }
+
+    public void GetUserInboxMsg(string guid, long time)
+    {
+        JsonData js = new JsonData();
+        js["username"] = user.username;
+        js["guid"] = guid;
+        js["time"] = time;
+
+        APITool.GetInstance().GetUserInboxMsg(js, GetUserInboxMsgCallback);
+    }
+
+    // 发送聊天消息
+    void SendUserInboxMsgCallback(string data, long token)
+    {
+        JsonData js = JsonMapper.ToObject(data);
+
+        if ((int)js["error"] == 0)
+        {
+            BroadcastManager.GetInstance().BroadCast("AddNewChatMessage", js["result"]);
+        }
+        else
+        {
+            PopupManager.GetInstance().PopupMessage("SendUserInboxMsg", "发送消息失败");
+        }
+    }
+
+    public void SendUserInboxMsg(string guid, string msg)
+    {
+        JsonData js = new JsonData();
+        js["username"] = user.username;
+        js["guid"] = guid;
+        js["message"] = msg;
+
+        APITool.GetInstance().SendUserInboxMsg(js, SendUserInboxMsgCallback);
+    }
+
 
     // 获得用户的属性
     void GetPropertyDataCallback(string data, long token)

@@ -236,7 +236,9 @@ public class SlidePanelForFreeList : MonoBehaviour {
 			float over = Over();
 			if (over < -size && OnSlideTop != null) OnSlideTop();
 			if (over > size && OnSlideBottom != null) OnSlideBottom();
-			moving = StartCoroutine(ExecuteSpeed(Axis(((PointerEventData)data).delta) * speed));
+			//已超出边界时直接回弹: a fling started there ends at once and would leave moving on itself, not on its spring
+			if (over.Equals(0f)) moving = StartCoroutine(ExecuteSpeed(Axis(((PointerEventData)data).delta) * speed));
+			else CheckOverState();
 		}
 		judged = false;
 		swiping = false;

@@ -37,6 +37,8 @@ namespace GameServer {
 		static Dictionary<string, string> names = new Dictionary<string, string>(), tokens = new Dictionary<string, string>(), codes = new Dictionary<string, string>(), oauth = new Dictionary<string, string>();
 		static List<Upload> uploads = new List<Upload>();
 		static List<PkLog> logs = new List<PkLog>();
+		// Chat messages between two users, oldest first, each in its own millisecond.
+		static List<JsonObject> chats = new List<JsonObject>();
 		static Dictionary<string, List<Dictionary<string, string>>> received = new Dictionary<string, List<Dictionary<string, string>>>();
 		static int counter;
 		// Pushes sent with notify, by target guid, as the push service would deliver them to the device.
@@ -57,7 +59,7 @@ namespace GameServer {
 		public static void Reset() {
 			lock (gate) {
 				users.Clear(); names.Clear(); tokens.Clear(); codes.Clear(); oauth.Clear();
-				uploads.Clear(); logs.Clear(); received.Clear(); Pushes.Clear(); counter = 0;
+				uploads.Clear(); logs.Clear(); chats.Clear(); received.Clear(); Pushes.Clear(); counter = 0;
 				LatestVersion = null; ForceUpgrade = false; Delay = TimeSpan.Zero;
 			}
 		}
@@ -196,6 +198,23 @@ namespace GameServer {
 				if (!Pushes.ContainsKey(o.Guid)) Pushes[o.Guid] = new List<Dictionary<string, string>>();
 				Pushes[o.Guid].Add(new Dictionary<string, string> { ["title"] = F("title"), ["desc"] = F("desc"), ["payload"] = F("payload") });
 				return new JsonObject();
+			}
+			// Chat with one user: up to 10 messages before time (ms), newest first.
+			case "getuserinboxmsg": {
+				var u = Me(); var o = Other(F("guid"), 3014);
+				long before = long.TryParse(F("time"), out var bt) ? bt : long.MaxValue;
+				var page = chats.Where(m => (string)m["from"] == u.Guid && (string)m["to"] == o.Guid || (string)m["from"] == o.Guid && (string)m["to"] == u.Guid)
+					.Where(m => (long)m["time"] < before).Reverse().Take(10);
+				return new JsonObject { ["msgs"] = new JsonArray(page.Select(m => m.DeepClone()).ToArray()) };
+			}
+			case "senduserinboxmsg": {
+				var u = Me(); var o = Other(F("guid"), 3014);
+				if (F("message") == "") throw new Fail(3014);
+				long t = Now(); string id = NewId();
+				chats.Add(new JsonObject { ["msgid"] = id, ["time"] = t, ["from"] = u.Guid, ["to"] = o.Guid, ["username"] = u.Username, ["message"] = F("message"), ["userinfo"] = InfoJson(u) });
+				// The millisecond is over before the reply, so the next message and any later cursor come after it.
+				while (Now() <= t) System.Threading.Thread.Sleep(1);
+				return new JsonObject { ["timestamp"] = t, ["msgid"] = new JsonObject { ["msgid"] = id } };
 			}
 			case "ranklist": {
 				var order = Ranked();
