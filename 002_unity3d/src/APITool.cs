@@ -93,6 +93,9 @@ public class APITool : MonoBehaviour {
 		Push = 49,
 
 		Uploadassessmentdata = 50,
+
+		Getuserinboxmsg = 51,
+		Senduserinboxmsg = 52,
 	}
 
 	void Awake() {
@@ -180,6 +183,10 @@ public class APITool : MonoBehaviour {
 		apiMap.Add(APIType.Push, "notify");
 
 		apiMap.Add(APIType.Uploadassessmentdata, "uploadassessmentdata");
+
+		//chat
+		apiMap.Add(APIType.Getuserinboxmsg, "getuserinboxmsg");
+		apiMap.Add(APIType.Senduserinboxmsg, "senduserinboxmsg");
 	}
 
 	public void SetErrorCallback(ErrorCallback callback) {
@@ -765,6 +772,22 @@ public class APITool : MonoBehaviour {
 		PushAPI(data,callback);
 	}
 
+	public void GetUserInboxMsg(JsonData data, DataCallback callback) {
+		if(isEmptyHost()){
+			return;
+		}
+
+		GetUserInboxMsgAPI(data,callback);
+	}
+
+	public void SendUserInboxMsg(JsonData data, DataCallback callback) {
+		if(isEmptyHost()){
+			return;
+		}
+
+		SendUserInboxMsgAPI(data,callback);
+	}
+
 	public string GetHost() {
 		return _host;
 	}
@@ -1096,6 +1119,18 @@ public class APITool : MonoBehaviour {
 
 	private void PushAPI(JsonData data, DataCallback callback){
 		StartThread(APIType.Push, _host, data, 0, delegate(string rc, long t) {
+			if(callback != null) callback(rc, Utils.getToken());
+		});
+	}
+
+	private void GetUserInboxMsgAPI(JsonData data, DataCallback callback){
+		StartThread(APIType.Getuserinboxmsg, _host, data, 0, delegate(string rc, long t) {
+			if(callback != null) callback(rc, Utils.getToken());
+		});
+	}
+
+	private void SendUserInboxMsgAPI(JsonData data, DataCallback callback){
+		StartThread(APIType.Senduserinboxmsg, _host, data, 0, delegate(string rc, long t) {
 			if(callback != null) callback(rc, Utils.getToken());
 		});
 	}
