@@ -25,7 +25,7 @@ public static class StartScene {
 	/// The game prefabs Prefabs/GamePrefabs/&lt;gmid&gt; and their guides are the host's to register.</summary>
 	public static void BuildTraining() {
 		new GameObject("Main Camera", typeof(Camera));
-		Transform canvas = Host.UI("TrainingCanvas", null, typeof(Canvas)).transform;
+		Transform canvas = Host.Canvas("TrainingCanvas", null).transform;
 		Host.UI<Text>("traintitle", canvas);
 		Host.UI("Sav", canvas);
 		TrainController train = Host.Script<TrainController>("TrainPage", canvas);
@@ -60,14 +60,13 @@ public static class StartScene {
 
 		BuildPopups(managers.transform);
 
-		GameObject menu = Host.UI("MenuPageCanvas", null, typeof(Canvas), typeof(DonotDestroy), typeof(Menuroot));
-		((RectTransform)menu.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+		GameObject menu = Host.Canvas("MenuPageCanvas", null, typeof(DonotDestroy), typeof(Menuroot));
 		Host.Objects(menu.AddComponent<MainPageAnimation>());
 		foreach (string page in Pages) Page(page, menu.transform);
 		Host.UI<GuidePageControler>("GuidePage", menu.transform);
 		new GameObject("Main Camera", typeof(Camera));
 
-		GameObject launch = Host.UI("LaunchCanvas", null, typeof(Canvas));
+		GameObject launch = Host.Canvas("LaunchCanvas", null);
 		Host.UI<LoginPanelAnimation>("LoginPanel", launch.transform);
 		Host.Script<BrainpkDev>("DevLabel", launch.transform);
 	}
@@ -83,7 +82,7 @@ public static class StartScene {
 	}
 
 	static void BuildPopups(Transform parent) {
-		GameObject canvas = Host.UI("PopupCanvas", parent, typeof(Canvas));
+		GameObject canvas = Host.Canvas("PopupCanvas", parent);
 		PopupManager pm = canvas.AddComponent<PopupManager>();
 		pm.noreply = Window<PW_NoReply>(canvas.transform);
 		pm.single = Window<PW_Single>(canvas.transform);

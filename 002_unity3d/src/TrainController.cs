@@ -118,8 +118,6 @@ public class TrainController : MonoBehaviour {
         gameInfoPanel.gameObject.SetActive(false);
         GameObject prefab = Resources.Load<GameObject>("Prefabs/GamePrefabs/" + gameID);
         GameObject game = Instantiate(prefab);
-        // Named by game id, as the games look their panel up (Clock: "1029", JuggleBall: "1032").
-        game.name = gameID;
         game.transform.SetParent(GamePanel.transform,false);
         if (LoginManager.GetInstance().LoginState){
             LoginManager.GetInstance().GetMaxScore(gameID);

@@ -119,7 +119,7 @@ namespace UnityEngine {
 
 		Rect ParentRect() {
 			RectTransform p = parentTransform as RectTransform;
-			return p != null ? p.rect : new Rect(0f, 0f, Screen.width, Screen.height);
+			return p != null ? p.rect : new Rect(0f, 0f, 0f, 0f);
 		}
 		public Rect rect {
 			get {

@@ -151,12 +151,15 @@ public class PlayGameTests : TrainingTest {
 	public void ClockControllerFiresTheBurningClockAndSetsTheClockItsBallReachesOnFire() {
 		Launch();
 		ClockController game = Play<ClockController>("1029", () => {
-			ClockController g = UI("ClockController", null, typeof(EventTrigger), typeof(BoxCollider2D)).AddComponent<ClockController>();
+			// The game's panel, named by its id, under the prefab's root: the clocks look it up by that name.
+			GameObject root = UI("ClockGame", null);
+			ClockController g = UI("1029", root.transform, typeof(EventTrigger), typeof(BoxCollider2D)).AddComponent<ClockController>();
 			Clock clock = UI("Clock", null, typeof(Image), typeof(BoxCollider2D)).AddComponent<Clock>();
 			clock.arrowRec = (RectTransform)UI("Arrow", clock.transform, typeof(Image)).transform;
 			clock.ballRec = (RectTransform)UI("Ball", clock.transform, typeof(CircleCollider2D), typeof(Rigidbody2D)).transform;
 			g.clockPrefab = clock.gameObject;
-			return Host.Objects(g).gameObject;
+			Host.Objects(g);
+			return root;
 		});
 		Func<Clock[]> clocks = () => Field<System.Collections.Generic.List<Clock>>(game, "clocks").ToArray();
 		Clock first = clocks()[0], next = clocks()[1];
@@ -181,11 +184,13 @@ public class PlayGameTests : TrainingTest {
 		Launch();
 		PlayerLoop.RegisterPrefab("PreLoad/Prefabs/JuggleParticle", () => UI("JuggleParticle", null, typeof(ParticleSystem)));
 		DoubleJuggle game = Play<DoubleJuggle>("1032", () => {
-			DoubleJuggle g = UI("DoubleJuggle", null, typeof(EventTrigger)).AddComponent<DoubleJuggle>();
+			GameObject root = UI("JuggleGame", null);
+			DoubleJuggle g = UI("1032", root.transform, typeof(EventTrigger)).AddComponent<DoubleJuggle>();
 			g.padPrefab = UI("Pad", null, typeof(Image), typeof(BoxCollider2D));
 			g.ballPrefab = UI("Ball", null, typeof(Image), typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(JuggleBall));
 			g.cols = Many<BoxCollider2D>(3, g.transform).ToList();
-			return Host.Objects(g).gameObject;
+			Host.Objects(g);
+			return root;
 		});
 		EventTrigger panel = game.GetComponent<EventTrigger>();
 		for (int i = 0; i < 3; i++) panel.OnPointerUp(At(Screen.width / 2));
