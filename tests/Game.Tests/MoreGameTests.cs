@@ -132,12 +132,16 @@ public class MoreGameTests : TrainingTest {
 				return g.gameObject;
 			}, login);
 			Func<int> swimming = () => Field<List<bool>>(game, "enterScreenCanClick").Count;	// target fish in the tank
+			// A target fish that swims out untapped counts wrong too, so each tap is judged by what it adds.
+			TrainResultController r = UnityEngine.Object.FindObjectOfType<TrainResultController>();
+			Func<int[]> counts = () => new[] { Host.Get<int>(r, "correctCount"), Host.Get<int>(r, "wrongCount") };
 			foreach (string shown in new[] { "?", "+1" }) {
 				Assert.True(PlayerLoop.RunUntil(() => Field<bool>(game, "canClick") && (swimming() > 0) == (shown == "+1")));
+				int[] before = counts();
 				Tap(game.gameObject);
 				Assert.Equal(shown, UnityEngine.Object.FindObjectsOfType<Add1Text>().Last().t.text);
+				Assert.Equal(shown == "+1" ? new[] { before[0] + 1, before[1] } : new[] { before[0], before[1] + 1 }, counts());
 			}
-			Scored(1, 1, 20);
 		});
 	}
 
