@@ -29,6 +29,7 @@ public class HeadImgSelecterR : MonoBehaviour {
         string circle = selecter.UIList[ramdom];
         selecter.SelectPortrait(circle);
         lastselected = circle;
+        manager.user.headimguri = circle;
     }
     
     void Update () 

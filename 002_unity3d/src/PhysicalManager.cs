@@ -238,6 +238,7 @@ public class PhysicalManager : MonoBehaviour
         if (timertext != null)
         {
             StopAllCoroutines();
+            isrecovering = false;
             timertext.text = "15:00";
         }
     }

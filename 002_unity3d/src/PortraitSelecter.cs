@@ -92,6 +92,11 @@ public class PortraitSelecter : MonoBehaviour {
             this.InitList();
         }
 
+        // A slide still running (an earlier Init or tap) would carry the new layout past its index.
+        base.StopAllCoroutines();
+        this.isflying = false;
+        this.isbacking = false;
+
         for (int i = 0; i < slideuis.Length; i++)
         {
             // Item i shows list entry i-1, so item 1, the centre, shows entry 0 before any scroll.
@@ -274,6 +279,7 @@ public class PortraitSelecter : MonoBehaviour {
         
 
         this.isflying = false;
+        this.isbacking = false;
     }
 
 

@@ -110,6 +110,7 @@ public class RollingUIGroup :MonoBehaviour
         // index must be within UIList, otherwise this throws.
         selectedstr = UIList[index];
         selectedindex = index;
+        isbacking = false;
     }
 
 	public void Rolling(BaseEventData data)
