@@ -302,7 +302,8 @@ namespace GameServer {
 				return new JsonObject { [key] = u.Settings.TryGetValue(key, out var s) ? s : "{}" };
 			}
 			case "setusersettings": {
-				var u = Me();
+				// Right after sign-up the client sends the new account's defaults by username, before its login answers.
+				var u = F("accesstoken") == "" && names.TryGetValue(F("username").Trim().ToLowerInvariant(), out var ng) ? users[ng] : Me();
 				if (F("data") == "") throw new Fail(5002);
 				try { JsonNode.Parse(F("data")); } catch (JsonException) { throw new Fail(5002); }
 				u.Settings[F("key") != "" ? F("key") : "settings"] = F("data");
