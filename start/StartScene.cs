@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public static class StartScene {
 	/// <summary>APITool's host: the client calls http://dev.&lt;host&gt;/api/&lt;name&gt;.</summary>
 	public const string ApiHost = "api.gameserver.example";
-	public const string FirstLevel = "Launch", MenuLevel = "MainPage", TrainingLevel = "TrainingScene";
+	public const string FirstLevel = "Launch", MenuLevel = "MainPage", TrainingLevel = "TrainingScene", LoadingLevel = "LoadingScene", PKLevel = "PKPage";
 
 	public static readonly string[] Pages = {
 		"HomePage", "LoginPage", "RegisterPage", "SettingPage", "ForgetPasswordPage", "UpdatePasswordPage",
@@ -19,6 +19,82 @@ public static class StartScene {
 		PlayerLoop.RegisterLevel(FirstLevel, 0, Build);
 		PlayerLoop.RegisterLevel(MenuLevel, 1, null);
 		PlayerLoop.RegisterLevel(TrainingLevel, 4, BuildTraining);
+		PlayerLoop.RegisterLevel(LoadingLevel, 3, () => Host.Script<LoadingScene>("Loading", Host.UI("LoadingCanvas", null, typeof(Canvas)).transform));
+		PlayerLoop.RegisterLevel(PKLevel, 2, BuildPK);
+	}
+
+	/// <summary>The match scene: GameController on StartGameRoot, the websocket client, and the panels that register
+	/// with GameController, each with its scripts. The game prefabs, their guides and the faces (faceanimation/&lt;name&gt;)
+	/// are the host's to register.</summary>
+	public static void BuildPK() {
+		new GameObject("Main Camera", typeof(Camera));
+		Transform root = Host.UI("StartGameRoot", null, typeof(Canvas), typeof(Image), typeof(GameController)).transform;
+		WebSocketMessage ws = Host.UI<WebSocketMessage>("WebSocket", root);
+		ws.controller = ws.gameObject.AddComponent<RealtimeDataController>();
+		ws.handler = ws.gameObject.AddComponent<GameMessageHandler>();
+		ws.handler.rtController = ws.controller;
+		ws.connect = true;
+		Func<string, Transform> panel = name => {
+			RegisterRectTransform r = Host.UI<RegisterRectTransform>(name, root);
+			r.registerName = name;
+			return r.transform;
+		};
+		// Matching: the two players and their ability charts.
+		Transform connect = panel("ConnectPanel");
+		Host.UI("Connecting", connect, typeof(Text), typeof(ConnectTextController));
+		ObliquePanelAnimation oblique = Host.Script<ObliquePanelAnimation>("Oblique", connect);
+		Host.Script<PlayerInfo>("PlayerInfo", oblique.topcontainer);
+		Host.Script<EnemyInfo>("EnemyInfo", oblique.bottomcontainer);
+		GameObject spider = panel("SpiderPanel").gameObject;
+		DrawSpiderAndTextNew chart = Host.Objects(spider.AddComponent<DrawSpiderAndTextNew>());
+		foreach (DrawSpiderPolygonNew p in new[] { chart.polygon, chart.polygon2 }) {
+			Host.Objects(p).ImageA.AddComponent<Image>();
+			p.ImageB.AddComponent<Image>();
+		}
+		Host.Objects(spider.AddComponent<DrawSpiders>());
+		// Each round: the three games to pick from and the roll, the game's guide, then the game with the stat bar.
+		Transform prepare = panel("PreparePanel");
+		GameChooseController choose = prepare.gameObject.AddComponent<GameChooseController>();
+		for (int i = 1; i <= 3; i++) {
+			Host.Set(choose, "button" + i, Host.UI("button" + i, prepare, typeof(Image), typeof(Button), typeof(Kuang)).GetComponent<Button>());
+			Host.Set(choose, "enemyChoose" + i, Host.UI("enemyChoose" + i, prepare, typeof(Image), typeof(Button), typeof(Kuang)).GetComponent<Kuang>());
+			choose.gameImage.Add(Host.UI<Image>("gameImage" + i, prepare));
+			choose.gameText.Add(Host.UI<Text>("gameText" + i, prepare));
+		}
+		Host.Script<CountDownController>("CountDown", prepare);
+		Host.Script<GameInfoController>("GameInfo", panel("GameInfoPanel"));
+		Transform game = panel("GamePanel");
+		Host.UI<GamePicker>("GamePicker", game);
+		GameHelpButton help = Host.Script<GameHelpButton>("Help", game);
+		help.gameObject.AddComponent<Button>().onClick.AddListener(help.OnClick);
+		Host.Script<TimeUpController>("TimeUp", game);
+		Host.Script<FlashImageController>("Flash", game);
+		Transform bar = panel("StatBarPanel");
+		StatBarController stat = Host.Script<StatBarController>("StatBar", bar);
+		foreach (Image i in new[] { stat.playerState, stat.enemyState, stat.ProgressTransform }) i.gameObject.AddComponent<Animation>();
+		Host.UI("Quit", bar, typeof(Button), typeof(QuitGame));
+		// The faces to send, then the results: scores per game, the abilities' change, the players, and the buttons.
+		Transform faces = panel("EmotionZone");
+		GridManager grid = faces.gameObject.AddComponent<GridManager>();
+		grid.isEmotion = true;
+		grid.container = (RectTransform)Host.UI("Faces", faces, typeof(GridLayoutGroup)).transform;
+		grid.prefab = PlayerLoop.RegisterPrefab("Prefabs/Face", () => Host.UI("Face", null, typeof(Image), typeof(Button), typeof(Animation), typeof(SquareManager)));
+		faces.gameObject.AddComponent<EmotionController>();
+		Transform end = panel("GameEndPanel");
+		RadarController radar = Host.Script<RadarController>("Radar", end);
+		radar.crown1.gameObject.AddComponent<Animation>();
+		radar.crown2.gameObject.AddComponent<Animation>();
+		Host.Script<GameEndController>("Players", end);
+		Host.UI("Slide", end, typeof(InputGesture), typeof(SlideController));
+		Transform rank = panel("RankPanel");
+		RankController rc = rank.gameObject.AddComponent<RankController>();
+		for (int i = 0; i < 6; i++) rc.result.Add(Host.UI<Image>("result" + i, rank));
+		Transform buttons = panel("ButtonPanel");
+		AddFriend add = Host.UI<AddFriend>("AddFriend", buttons);
+		add.GetComponent<Button>().onClick.AddListener(add.addFriend);
+		ShareButtonClick share = Host.UI("Share", buttons, typeof(CustomerDefinedStyle), typeof(Button), typeof(ShareButtonClick)).GetComponent<ShareButtonClick>();
+		share.defaultval = "pk";
+		share.GetComponent<Button>().onClick.AddListener(share.Click);
 	}
 
 	/// <summary>The training scene: the practice page (its start button starts the game) and the result page.
@@ -46,7 +122,7 @@ public static class StartScene {
 		managers.AddComponent<LoginManager>();
 		SceneManager sm = managers.AddComponent<SceneManager>();
 		sm.menuscene = MenuLevel;
-		sm.beginpkscene = "LoadingScene";
+		sm.beginpkscene = LoadingLevel;
 		sm.begintraining = "TrainingScene";
 		managers.AddComponent<SoundManager>();
 		managers.AddComponent<PhysicalManager>();

@@ -61,7 +61,7 @@ public class GameController : MonoBehaviour
 	/// <summary>
 	/// 游戏id
 	/// </summary>
-	private string gameID = "";
+	public string gameID = "";
 
 	/// <summary>
 	/// 游戏名

@@ -25,16 +25,19 @@ namespace GameServer {
 		static readonly Dictionary<string, Player> invited = new Dictionary<string, Player>();
 		static readonly JsonSerializerOptions json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
-		// gmid, name, game type (ability) of the offered games; the classes that load these ids are in the comments.
-		static readonly (string id, string name, int type)[] catalog = {
-			("1011", "Easy Calculate", 3), ("1010", "Arithmetic", 3), ("1008", "Rock Paper Scissors", 5),	// EasyCalculate, Arithmetic, RPSTask
-			("1027", "Unique Symbols", 6), ("1026", "One Back", 2), ("1013", "Happy Glasses", 1),			// UniqueSymbols, OneBack, HappyGlasses
-			("1021", "Shoot Arrow", 4), ("1023", "Count Fish", 6), ("1033", "Flip Card", 2) };				// ShootArrow, CountFish, FlipCard
+		// The games a match offers, three different ones a round: by default every game that the API stand-in makes
+		// questions for, as a game in a match reads its questions from the result (tests may narrow the list).
+		public static List<string> Games = Playable();
+
+		static List<string> Playable() {
+			return Api.GameList.Select(g => g.Id).Where(id => ((JsonArray)Api.Game(id, 1)["questions"]).Count > 0).ToList();
+		}
 
 		class Player {
 			public WebSocket Ws;
 			public readonly Channel<string> Out = Channel.CreateUnbounded<string>();
 			public string Id = "", Token = "", Target = "";
+			public int Round;	// the player's round (0..2): one more after each "timesync" it sends
 			public JsonNode Info;
 			public Room Room;
 		}
@@ -55,6 +58,8 @@ namespace GameServer {
 				foreach (Player p in live) p.Room = null;
 				waiting.Clear();
 				invited.Clear();
+				Games = Playable();
+				PickWindow = TimeSpan.FromSeconds(2);
 			}
 		}
 
@@ -116,7 +121,7 @@ namespace GameServer {
 				case "findgames": if (r != null) Send(p, "games", new JsonObject { ["games"] = r.Games.DeepClone() }); break;
 				case "arbitrate": if (r != null) Pick(p, r, peer, data); break;
 				case "gamedata": if (peer != null) Send(peer, "gamedata", data); break;
-				case "timesync": if (peer != null) Send(peer, "timesync", data); break;
+				case "timesync": p.Round++; if (peer != null) Send(peer, "timesync", data); break;
 				}
 			}
 		}
@@ -133,6 +138,7 @@ namespace GameServer {
 			foreach (string k in new[] { "nickname", "province", "country", "headimguri" }) if (info[k] == null) info[k] = "";
 			if (!(p.Info["playerext"] is JsonObject)) p.Info["playerext"] = new JsonObject();
 			p.Id = Str(o["playerid"]);
+			p.Round = 0;
 			p.Token = Str(o["pktoken"]);
 			p.Target = Str(o["targetid"]);
 			Player q;
@@ -171,19 +177,20 @@ namespace GameServer {
 			}
 		}
 
-		// The client sends only the pick ({"choose":{"gmid":...},"playerid":...}); the gmid tells the round, as each
-		// round offers its own three games. The pick goes to the peer as gamedata "arbitrate".
+		// The client sends only the pick ({"choose":{"gmid":...},"playerid":...}), for the player's round (a game may come
+		// again in a later round). The pick goes to the peer as gamedata "arbitrate".
 		static void Pick(Player p, Room r, Player peer, JsonNode data) {
 			string gmid = Str(data?["choose"]?["gmid"]);
-			int index = r.Games.Select(g => Str(g["gmid"])).ToList().IndexOf(gmid);
-			if (index < 0) return;
+			if (p.Round > 2 || !Offer(r, p.Round).Contains(gmid)) return;
 			if (peer != null) Send(peer, "gamedata", new JsonObject { ["type"] = "arbitrate", ["playerid"] = p.Id, ["data"] = data.DeepClone() });
-			Round rd = r.Rounds[index / 3];
+			Round rd = r.Rounds[p.Round];
 			if (rd.Done) return;
 			if (rd.Pick[0] == null && rd.Pick[1] == null) rd.First = DateTime.UtcNow;
 			rd.Pick[r.Side(p)] = gmid;
-			Decide(r, index / 3, false);
+			Decide(r, p.Round, false);
 		}
+
+		static List<string> Offer(Room r, int round) { return r.Games.Skip(3 * round).Take(3).Select(g => Str(g["gmid"])).ToList(); }
 
 		// Decides a round once both players (or the one still connected) have picked and the window has passed:
 		// the common pick, else one of the two at random. Both get the same "result".
@@ -200,77 +207,21 @@ namespace GameServer {
 			}
 			rd.Done = true;
 			string gmid = picks[Random.Shared.Next(picks.Length)];
-			int index = r.Games.Select(g => Str(g["gmid"])).ToList().IndexOf(gmid);
-			JsonObject result = new JsonObject {
-				["gmid"] = gmid, ["index"] = index % 3 + 1, ["level"] = 1, ["diffv"] = JsonNode.Parse("1.0"), ["avg"] = 0,
-				["questions"] = Questions(gmid) };
+			// The questions, level and diffv of the API stand-in's question maker, at the lower of the two players' levels.
+			JsonObject result = Api.Game(gmid, r.P.Min(p => int.TryParse(Str(p.Info["playerext"]["level"]), out int l) ? l : 1));
+			result["index"] = Offer(r, round).IndexOf(gmid) + 1;
+			result["avg"] = 0;
 			for (int s = 0; s < 2; s++) if (!r.Gone[s] && r.P[s].Room == r) Send(r.P[s], "result", result);
 		}
 
+		// Nine games, three a round, from the list shuffled (a short list comes round again).
 		static JsonArray NewGames() {
-			JsonArray games = new JsonArray();
-			foreach (var g in catalog.OrderBy(g => Random.Shared.Next()))
-				games.Add(new JsonObject { ["gmid"] = g.id, ["name"] = g.name, ["type"] = g.type, ["version"] = 1,
-					["rules"] = new JsonObject { ["correct"] = 10, ["wrong"] = -5 } });
-			return games;
-		}
-
-		static int R(int max) { return Random.Shared.Next(max); }
-		static JsonArray Arr(IEnumerable<int> xs) { return new JsonArray(xs.Select(x => (JsonNode)x).ToArray()); }
-		static JsonArray Many(int n, Func<JsonNode> make) { return new JsonArray(Enumerable.Range(0, n).Select(i => make()).ToArray()); }
-
-		// Questions in the shape each game reads from GameController.result in a PK; FlipCard makes its own.
-		static JsonArray Questions(string gmid) {
-			switch (gmid) {
-			case "1011": return Many(40, () => {	// EasyCalculate: tap the option equal to the sum
-				int a = 1 + R(9), b = 1 + R(9), sum = a + b;
-				List<int> opts = new List<int> { sum };
-				while (opts.Count < 4) { int x = Math.Max(1, sum + R(9) - 4); if (!opts.Contains(x)) opts.Add(x); }
-				return new JsonObject { ["data"] = new JsonObject { ["express"] = a + "+" + b, ["answer"] = sum, ["options"] = Arr(opts.OrderBy(x => R(100))) } };
-			});
-			case "1010": return Many(40, () => {	// Arithmetic: symbol 0..3 = + - × ÷, the one operator that makes a ? b = c
-				while (true) {
-					int a = 1 + R(9), b = 1 + R(9);
-					int[] c = { a + b, a - b, a * b, a % b == 0 ? a / b : int.MinValue };
-					int s = R(4);
-					if (c[s] >= 0 && c.Count(x => x == c[s]) == 1) return new JsonObject { ["nums"] = Arr(new[] { a, b, c[s] }), ["symbol"] = s };
-				}
-			});
-			case "1008": return Many(40, () => {	// RPSTask: hands 1..3, where h beats h % 3 + 1; win 1 = pick the beating hand, 0 = the losing one
-				int q = 1 + R(3), win = R(2), answer = win == 1 ? (q + 1) % 3 + 1 : q % 3 + 1;
-				int[] c = new[] { 1, 2, 3 }.OrderBy(x => R(100)).ToArray();
-				return new JsonObject { ["win"] = win, ["result"] = Array.IndexOf(c, answer), ["data"] = new JsonObject { ["q"] = q, ["c"] = Arr(c) } };
-			});
-			case "1027": return Many(30, () => {	// UniqueSymbols: four pairs and one unique symbol on the 5x5 grid (pos 0..24)
-				int[] sym = Enumerable.Range(0, 10).OrderBy(x => R(100)).Take(5).ToArray();
-				int[] pos = Enumerable.Range(0, 25).OrderBy(x => R(100)).Take(9).ToArray();
-				return new JsonArray(pos.Select((at, i) => (JsonNode)new JsonObject {
-					["symbol"] = sym[(i + 1) / 2].ToString(), ["isUnique"] = i == 0, ["pos"] = at }).ToArray());
-			});
-			case "1026": {	// OneBack: image ids of two digits; same, one digit shared, or none shared with the previous
-				JsonArray list = new JsonArray();
-				int x = R(3), y = R(3);
-				for (int i = 0; i < 40; i++) {
-					int k = R(3);
-					if (k == 1) { if (R(2) == 0) x = (x + 1 + R(2)) % 3; else y = (y + 1 + R(2)) % 3; }
-					if (k == 2) { x = (x + 1 + R(2)) % 3; y = (y + 1 + R(2)) % 3; }
-					list.Add("" + x + y);
-				}
-				return list;
-			}
-			case "1013": return Many(40, () => {	// HappyGlasses: type 0 asks about the girl (index1), 1 about the boy (index2); answer 0/1 = button
-				int type = R(2), i1 = R(2), i2 = R(2), g = R(2);
-				return new JsonObject { ["type"] = type, ["answer"] = type == 0 ? i1 : i2, ["index1"] = i1, ["index2"] = i2, ["girlindex"] = g, ["boyindex"] = 1 - g };
-			});
-			case "1021": return Many(40, () => new JsonObject { ["color"] = R(2), ["dir"] = R(2), ["vel"] = 1.5 });	// ShootArrow
-			case "1023": {	// CountFish: groups of fish; the first group's target colour and type hold for the round
-				int tc = R(7), tt = R(7);
-				return Many(14, () => new JsonObject {
-					["targetcolor"] = tc, ["targettype"] = tt, ["dir"] = R(2), ["move"] = R(3), ["pos"] = R(5), ["vel"] = 4.5, ["waittime"] = 1.5,
-					["fishes"] = Many(1 + R(3), () => R(2) == 0 ? new JsonObject { ["color"] = tc, ["type"] = tt } : new JsonObject { ["color"] = R(7), ["type"] = R(7) }) });
-			}
-			default: return new JsonArray();
-			}
+			List<string> ids = Games.OrderBy(g => Random.Shared.Next()).ToList();
+			return new JsonArray(Enumerable.Range(0, 9).Select(i => {
+				JsonObject g = Api.GameJson(ids[i % ids.Count]);
+				g["version"] = 1;
+				return (JsonNode)g;
+			}).ToArray());
 		}
 	}
 }
