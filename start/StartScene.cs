@@ -122,7 +122,7 @@ public static class StartScene {
 		managers.AddComponent<LoginManager>();
 		SceneManager sm = managers.AddComponent<SceneManager>();
 		sm.menuscene = MenuLevel;
-		sm.beginpkscene = LoadingLevel;
+		sm.beginpkscene = "LoadingScene";
 		sm.begintraining = "TrainingScene";
 		managers.AddComponent<SoundManager>();
 		managers.AddComponent<PhysicalManager>();

@@ -32,8 +32,8 @@ public class MatchTests : TrainingTest {
 	}
 
 	/// <summary>Bob's device in a match: the project's websocket client (kept across loads) that asks for a match (with a
-	/// friend PK token, if any), agrees to the game the test wants each round, ends each round with the peer, and keeps
-	/// what it gets.</summary>
+	/// friend PK token, if any), agrees when the player picks ColorCount, ends each round with the peer, and keeps what
+	/// it gets.</summary>
 	class Opponent {
 		public GameMessageHandler H;
 		public string Guid;
@@ -359,6 +359,7 @@ public class MatchTests : TrainingTest {
 		Assert.Equal(6, Health);
 		Assert.Equal(new[] { "level", "1", "新手" }, new[] { "type", "level", "grade" }.Select(k => Api.Received("createshare")[0][k]));
 		Assert.Equal("我排第一", ShotSharePicture.GetInstance().ShareMessage);
+		Assert.NotEmpty(ShotSharePicture.GetInstance().shareurl);	// the server's share id, in the link
 		ShareSDK.NextState = ResponseState.Cancel;
 		button.Click();
 		Popup<PW_Share>().Choose(4);
