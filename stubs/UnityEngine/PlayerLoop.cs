@@ -33,6 +33,8 @@ namespace UnityEngine {
 		public static int FrameSleep = 5;
 		public static bool QuitRequested { get; internal set; }
 		public static int FrameCount { get; private set; }
+		/// <summary>Web requests under way.</summary>
+		public static int PendingRequests { get { return pendingRequests; } }
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 		public static event Action<string> OnLog;
 

@@ -7,8 +7,6 @@ using Xunit;
 
 public class AccountTests : SceneTest {
 	const string Mail = "ann@example.com", Pwd = "secret1";
-	static LoginManager lm { get { return LoginManager.GetInstance(); } }
-	static SceneManager sm { get { return SceneManager.GetInstance(); } }
 
 	static void Register(string mail, string pwd, string ensure) {
 		sm.ToRegisterPage();

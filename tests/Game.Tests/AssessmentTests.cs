@@ -9,7 +9,6 @@ using UnityEngine.UI;
 using Xunit;
 
 public class AssessmentTests : SceneTest {
-	static SceneManager sm { get { return SceneManager.GetInstance(); } }
 
 	/// <summary>The assessment page's window, as the page holds it (entry closed until the tester is known).</summary>
 	static AssessmentWindowNew Window() {

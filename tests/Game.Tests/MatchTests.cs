@@ -181,7 +181,7 @@ public class MatchTests : TrainingTest {
 		bob.Send("{\"type\":\"emotion\",\"image\":\"ku\"}");
 		PlayerLoop.Run(1f);
 		Assert.Single(bob.Got, m => Opponent.Type(m) == "emotion");
-		Assert.Empty(faces.emotions.Where(f => f != null));
+		Assert.DoesNotContain(faces.emotions, f => f != null);
 	}
 
 	[Fact]

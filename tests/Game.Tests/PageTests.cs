@@ -9,18 +9,10 @@ using UnityEngine.UI;
 using Xunit;
 
 public class PageTests : SceneTest {
-	static LoginManager lm { get { return LoginManager.GetInstance(); } }
-	static SceneManager sm { get { return SceneManager.GetInstance(); } }
 
 	static void LoggedIn() {
 		Launch();
-		sm.ToRegisterPage();
-		lm.WriteUsername("ann@example.com");
-		lm.WritePassword("secret1");
-		lm.WriteEnsureword("secret1");
-		lm.accept = true;
-		lm.Register();
-		Assert.True(PlayerLoop.RunUntil(() => lm.LoginState && sm.curscenename == "HomePage"));
+		SignUp("ann@example.com");
 	}
 
 	static void Back() {

@@ -11,22 +11,10 @@ using UnityEngine.UI;
 using Xunit;
 
 public class ProfileTests : SceneTest {
-	static LoginManager lm { get { return LoginManager.GetInstance(); } }
-	static SceneManager sm { get { return SceneManager.GetInstance(); } }
 
 	static void NewAccount() {
 		Launch();
-		sm.ToRegisterPage();
-		SignUp();
-	}
-
-	static void SignUp() {
-		lm.WriteUsername("bob@example.com");
-		lm.WritePassword("secret1");
-		lm.WriteEnsureword("secret1");
-		lm.accept = true;
-		lm.Register();
-		Assert.True(PlayerLoop.RunUntil(() => lm.LoginState && sm.curscenename == "HomePage"));
+		SignUp("bob@example.com");
 	}
 
 	static T Built<T>(Func<T> build) {
@@ -150,12 +138,12 @@ public class ProfileTests : SceneTest {
 		PortraitSelecter shown = Built(() => Portraits<HeadImgSelecterR>("SignUpPortraits", Page("RegisterPage").transform));
 		sm.ToRegisterPage();
 		Assert.True(PlayerLoop.RunUntil(() => shown.Text != null && shown.Stop));
-		SignUp();
+		SignUp("bob@example.com");
 		Assert.Equal(shown.Text, Api.Received("signup").Single()["headimguri"]);
-		// Both pages ask for the user data: the carousel settles after the second answer.
+		// The personal page asks for the user data: the carousel settles on its answer.
 		Func<int> answers = Heard("UserData");
 		sm.ToPersonalPage();
-		Assert.True(PlayerLoop.RunUntil(() => answers() == 2 && p.portrait.Text == lm.user.headimguri && p.portrait.Stop));
+		Assert.True(PlayerLoop.RunUntil(() => answers() == 1 && p.portrait.Text == lm.user.headimguri && p.portrait.Stop));
 		Assert.Equal("保密", p.gender.mytext.text);
 		Assert.Equal(lm.user.nickname, p.nickname.inputfield.text);
 		// A tap on the right-hand portrait brings it to the middle; a tap above the middle of the wheel picks the entry before.

@@ -4,7 +4,6 @@ using UnityEngine;
 using Xunit;
 
 public class PushTests : SceneTest {
-	static SceneManager sm { get { return SceneManager.GetInstance(); } }
 
 	/// <summary>The push service hands the device what notify sent, as MiPush calls the managers object.</summary>
 	static void Deliver(string guid, string method) {

@@ -15,14 +15,15 @@ public abstract class SceneTest : IDisposable {
 		PlayerLoop.Reset();
 		PlayerLoop.TimeFactor = 10f;
 		PlayerLoop.FrameSleep = 1;
+		UnityEngine.Random.InitState(7);
 		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Application.persistentDataPath = dir;
 	}
 
-	public virtual void Dispose() {
-		foreach (Exception e in PlayerLoop.Exceptions) File.AppendAllText("/tmp/script-exceptions.txt", GetType().Name + ": " + e.GetType().Name + " " + e.Message + e.StackTrace.Split((char)10)[0] + "\n");
-		PlayerLoop.Reset();
-	}
+	public virtual void Dispose() { PlayerLoop.Reset(); }
+
+	protected static LoginManager lm { get { return LoginManager.GetInstance(); } }
+	protected static SceneManager sm { get { return SceneManager.GetInstance(); } }
 
 	/// <summary>The program's start: the first scene, built by the start example, for a few frames.</summary>
 	protected static void Launch() {
@@ -39,14 +40,21 @@ public abstract class SceneTest : IDisposable {
 
 	/// <summary>Signs up through the register page (which logs in) and waits for the home page.</summary>
 	protected static void SignUp(string mail, string pwd = "secret1") {
-		LoginManager lm = LoginManager.GetInstance();
-		SceneManager.GetInstance().ToRegisterPage();
+		if (sm.curscenename != "RegisterPage") sm.ToRegisterPage();
 		lm.WriteUsername(mail);
 		lm.WritePassword(pwd);
 		lm.WriteEnsureword(pwd);
 		lm.accept = true;
 		lm.Register();
-		Assert.True(PlayerLoop.RunUntil(() => lm.LoginState && SceneManager.GetInstance().curscenename == "HomePage"));
+		Assert.True(PlayerLoop.RunUntil(() => lm.LoginState && sm.curscenename == "HomePage"));
+		Settle();
+	}
+
+	/// <summary>Waits until the requests under way (such as those a login starts) have their answers.</summary>
+	protected static void Settle() {
+		Assert.True(PlayerLoop.RunUntil(() => PlayerLoop.PendingRequests == 0));
+		PlayerLoop.RunFrames(2);
+		Assert.True(PlayerLoop.RunUntil(() => PlayerLoop.PendingRequests == 0));
 	}
 
 	/// <summary>The window a popup shows, once it is up.</summary>

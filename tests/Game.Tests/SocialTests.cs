@@ -11,8 +11,6 @@ using UnityEngine.UI;
 using Xunit;
 
 public class SocialTests : SceneTest {
-	static LoginManager lm { get { return LoginManager.GetInstance(); } }
-	static SceneManager sm { get { return SceneManager.GetInstance(); } }
 
 	/// <summary>What another user's device asks the server: the reply's result.</summary>
 	static JsonData Call(string api, params string[] form) {
@@ -31,12 +29,6 @@ public class SocialTests : SceneTest {
 	static string Nick(JsonData user) { return S(user["info"], "nickname"); }
 
 	/// <summary>Runs until every request sent so far is answered (the home page's after a login).</summary>
-	static void Settle() {
-		System.Reflection.FieldInfo pending = typeof(PlayerLoop).GetField("pendingRequests", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-		Assert.True(PlayerLoop.RunUntil(() => (int)pending.GetValue(null) == 0));
-		PlayerLoop.RunFrames(2);
-	}
-
 	static void SwitchTo(string mail, bool signup) {
 		Settle();
 		lm.Logout();

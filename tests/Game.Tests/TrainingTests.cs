@@ -10,18 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 
 public abstract class TrainingTest : SceneTest {
-	protected static LoginManager lm { get { return LoginManager.GetInstance(); } }
-	protected static SceneManager sm { get { return SceneManager.GetInstance(); } }
-
-	protected static void LogIn() {
-		sm.ToRegisterPage();
-		lm.WriteUsername("tom@example.com");
-		lm.WritePassword("secret1");
-		lm.WriteEnsureword("secret1");
-		lm.accept = true;
-		lm.Register();
-		Assert.True(PlayerLoop.RunUntil(() => lm.LoginState && sm.curscenename == "HomePage"));
-	}
+	protected static void LogIn() { SignUp("tom@example.com"); }
 
 	/// <summary>The game's prefab and its guide animation, as the project's resources hold them.</summary>
 	protected static void Prefabs(string gmid, Func<GameObject> game) {
