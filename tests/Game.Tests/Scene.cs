@@ -71,11 +71,6 @@ public abstract class SceneTest : IDisposable {
 
 	/// <summary>A UI object (with a RectTransform) under the parent, with the components given.</summary>
 	public static GameObject UI(string name, Transform parent = null, params Type[] components) {
-		GameObject go = new GameObject(name, typeof(RectTransform));
-		if (parent != null) go.transform.SetParent(parent, false);
-		foreach (Type t in components) go.AddComponent(t);
-		return go;
+		return Host.UI(name, parent, components);
 	}
-
-	public static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
 }
