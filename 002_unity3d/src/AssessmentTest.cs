@@ -8,7 +8,7 @@ using LitJson;
 /// 测评基类：the level's test controller. Start lets the test set itself up (SpecialSceneInit) and runs
 /// StartTest, which plays the blocks (CreatQuestion, ShowQuestion, ShowSingleQuestion), uploads the
 /// answers and fills the result panel; the server's answer (ResultCallback) gives the percentage of
-/// testers scoring no higher. The answer buttons set choosed.
+/// testers scoring no higher. The answer buttons call Choose.
 /// </summary>
 public abstract class AssessmentTest : MonoBehaviour
 {
@@ -27,7 +27,7 @@ public abstract class AssessmentTest : MonoBehaviour
 	public Text totalnumbertext;
 
 	/// <summary>
-	/// The tester's answer, set by the answer buttons; each test says which value means waiting.
+	/// The tester's answer, set by Choose; each test says which value means waiting.
 	/// </summary>
 	public int choosed;
 	public float reactiontime;		//ms
@@ -67,6 +67,14 @@ public abstract class AssessmentTest : MonoBehaviour
 	public abstract IEnumerator StartTest();
 	public abstract IEnumerator ShowQuestion(JsonData data);
 	public abstract IEnumerator ShowSingleQuestion(JsonData data);
+
+	/// <summary>
+	/// An answer button's press: its answer, in the values the test waits for.
+	/// </summary>
+	public void Choose(int index)
+	{
+		choosed = index;
+	}
 
 	/// <summary>
 	/// count different numbers from 0..total-1 in random order

@@ -20,6 +20,7 @@ public class ClickAddition : MonoBehaviour
     private int squareLeft;
 
     private int target;
+    private long startTime;
 
     private List<JsonData> questionData = new List<JsonData>();
 
@@ -90,6 +91,7 @@ public class ClickAddition : MonoBehaviour
             gm.prefabsList[(int)values[i]["pos"] - 1].GetComponent<SquareManager>().setTextColor(82, 204, 215, 255);
             gm.playSquareAnimation((int)values[i]["pos"] - 1, "NumberOrderCreate");
         }
+        startTime = System.DateTime.Now.Ticks;
     }
 
     void OnReturnPosition(int pos)
@@ -104,11 +106,13 @@ public class ClickAddition : MonoBehaviour
         else
         {
             gm.playSquareAnimation(pos, "SquareShake");
+            sendScoreData(false);
             // A wrong tap refreshes after 0.2 s so the shake stays visible.
             StartCoroutine(refreshQuestion(questionData, 0.2f));
         }
         if (squareLeft.Equals(0))
         {
+            sendScoreData(true);
             StartCoroutine(refreshQuestion(questionData, 0));
         }
     }
@@ -137,6 +141,15 @@ public class ClickAddition : MonoBehaviour
         Init(row * col);
 
         StartCoroutine(showQuestions(questionData));
+    }
+
+    void sendScoreData(bool correct)
+    {
+        JsonData result = new JsonData();
+        result["correct"] = correct;
+        result["resptime"] = (int)((System.DateTime.Now.Ticks - startTime) / 10000);
+        result["timestamp"] = Global.ComTime();
+        BroadcastManager.GetInstance().BroadCast("sendScoreData", result);
     }
 
     void setClickEvent(int count)

@@ -140,6 +140,7 @@ public class DontStepWhite : MonoBehaviour {
             result["resptime"] = responseTime;
             result["timestamp"] = Global.ComTime();
         }
+        BroadcastManager.GetInstance().BroadCast("sendScoreData", result);
     }
 
     private IEnumerator refreshQuestions()

@@ -70,7 +70,7 @@ public class EquationCompare : MonoBehaviour
 	private void OnReturnPosition (int pos)
 	{
 		JsonData data = new JsonData ();
-		// The timing data built here is not broadcast, and a wrong tap changes nothing on screen.
+		// A wrong tap changes nothing on screen.
 		if (pos == answerIndex) {
 			responseTime = (int)((System.DateTime.Now.Ticks - startTime) / 10000);
 			startTime = System.DateTime.Now.Ticks;
@@ -85,6 +85,7 @@ public class EquationCompare : MonoBehaviour
 			data ["resptime"] = responseTime;
 			data ["timestamp"] = Global.ComTime ();
 		}
+		BroadcastManager.GetInstance ().BroadCast ("sendScoreData", data);
 	}
 
 	//刷新题目

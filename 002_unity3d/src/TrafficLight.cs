@@ -96,10 +96,11 @@ public class TrafficLight : MonoBehaviour {
                 responseTime = (int)((System.DateTime.Now.Ticks - startTime) / 10000);
                 startTime = System.DateTime.Now.Ticks;
 
-                data["correct"] = true;
+                data["correct"] = false;
                 data["resptime"] = responseTime;
                 data["timestamp"] = Global.ComTime();
             }
+            BroadcastManager.GetInstance().BroadCast("sendScoreData", data);
         }
     }
 

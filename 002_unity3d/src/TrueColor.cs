@@ -94,10 +94,17 @@ public class TrueColor : MonoBehaviour
         setColor(1,colorcode);
         sqm[0].setSquareActive(true, true, false);
         sqm[1].setSquareActive(true, true, false);
+        startTime = System.DateTime.Now.Ticks;
     }
 
     private void OnReturnPosition(int pos)
     {
+        JsonData result = new JsonData();
+        responseTime = (int)((System.DateTime.Now.Ticks - startTime) / 10000);
+        result["correct"] = pos == answer;
+        result["resptime"] = responseTime;
+        result["timestamp"] = Global.ComTime();
+        BroadcastManager.GetInstance().BroadCast("sendScoreData", result);
         // Both a right and a wrong answer move to the next question.
         if (pos == answer)
         {

@@ -20,12 +20,19 @@ public class AssessmentTests : SceneTest {
 		return w;
 	}
 
+	static List<Button> answers;
+
+	/// <summary>Presses the level's answer button that calls Choose with this answer.</summary>
+	static void Press(int answer) { answers[answer].Click(); }
+
 	/// <summary>From the start, the menu's assessment entry, then the window: a female tester of 30 enters the test's level.</summary>
 	static T Enter<T>(Action<T> build = null) where T : AssessmentTest {
 		string level = typeof(T).Name;
 		PlayerLoop.RegisterLevel(level, 5, () => {
 			T t = Host.Script<T>(level, UI(level, null, typeof(Canvas)).transform);
 			t.ResultPanel.SetActive(false);
+			answers = Children<Button>(t.transform, 7);
+			for (int i = 0; i < 7; i++) { int k = i; answers[i].onClick.AddListener(() => t.Choose(k)); }
 			if (build != null) build(t);
 		});
 		Launch();
@@ -101,7 +108,7 @@ public class AssessmentTests : SceneTest {
 		Tester(c, 300, n => {
 			Image img = new[] { c.leftimg, c.centerimg, c.rightimg }.First(i => i.gameObject.activeSelf);
 			bool left = c.qtext.text == "方向" ? img.sprite.name.EndsWith("leftarrow") : img == c.leftimg;
-			c.choosed = left != (n % 4 == 3) ? 1 : 2;
+			Press(left != (n % 4 == 3) ? 1 : 2);
 		});
 		JsonData sent = Finish(c, "1001", "75.0%");
 		Assert.Equal("112", c.scoretext.text);
@@ -114,7 +121,7 @@ public class AssessmentTests : SceneTest {
 		BLCGameController c = Enter<BLCGameController>();
 		Tester(c, 300, n => {
 			string want = c.qtext.text.Contains("较小") ? "abgsmallpot" : "abgbigpot";
-			c.choosed = c.btn1.sprite.name.EndsWith(want) != (n % 4 == 3) ? 1 : 2;
+			Press(c.btn1.sprite.name.EndsWith(want) != (n % 4 == 3) ? 1 : 2);
 		});
 		Finish(c, "1002", "75.0%");
 	}
@@ -130,7 +137,7 @@ public class AssessmentTests : SceneTest {
 			int right = new[] { c.box1imgs, c.box2imgs, c.box3imgs, c.box4imgs }.ToList().FindIndex(b => Look(b) == sample) + 1;
 			bool wrong = trial % 4 == 0 || (trial % 4 == 2 && picks == 0);
 			picks++;
-			c.choosed = wrong ? right % 4 + 1 : right;
+			Press(wrong ? right % 4 + 1 : right);
 		}, () => {
 			if (c.qimgs[0].gameObject.activeSelf && c.qimgs[0].sprite != null && Look(c.qimgs) != sample) { sample = Look(c.qimgs); trial++; picks = 0; }
 		});
@@ -148,7 +155,7 @@ public class AssessmentTests : SceneTest {
 		PRMGameController c = Enter<PRMGameController>(t => { t.btnobj1.AddComponent<Image>(); t.btnobj2.AddComponent<Image>(); });
 		Tester(c, 300, n => {
 			showing = false;
-			c.choosed = seen.Contains(c.btn1.sprite.name) != (n % 4 == 3) ? 1 : 2;
+			Press(seen.Contains(c.btn1.sprite.name) != (n % 4 == 3) ? 1 : 2);
 		}, () => {
 			if (!c.centerpanel.gameObject.activeSelf) return;
 			if (!showing) seen.Clear();
@@ -185,7 +192,7 @@ public class AssessmentTests : SceneTest {
 	[Fact]
 	public void StopSignalRunsItsTwentyOneSubBlocks() {
 		SSTGameController c = Enter<SSTGameController>();
-		Tester(c, 300, n => c.choosed = n % 4 == 3 ? 2 : 1);
+		Tester(c, 300, n => Press(n % 4 == 3 ? 2 : 1));
 		Assert.True(PlayerLoop.RunUntil(() => c.ResultPanel.activeSelf, 120));
 		Assert.True(PlayerLoop.RunUntil(() => Api.Received("uploadassessmentdata").Count == 1));
 		Assert.Contains("\"assessmentid\":\"1012\"", Api.Received("uploadassessmentdata")[0]["json"]);
@@ -200,7 +207,7 @@ public class AssessmentTests : SceneTest {
 		Tester(c, 200, n => {
 			Color ink = c.queText.text == "" ? c.queImage.color : c.queText.color;
 			int right = c.qtext.text.Contains("文字相同") ? Array.IndexOf(words, c.queText.text) : Array.FindIndex(colors, k => k == ink);
-			c.choosed = n % 4 == 3 ? (right + 1) % 4 : right;
+			Press(n % 4 == 3 ? (right + 1) % 4 : right);
 		});
 		Finish(c, "1014", "75.0%");
 	}
@@ -213,7 +220,7 @@ public class AssessmentTests : SceneTest {
 		});
 		Tester(c, 200, n => {
 			string pair = c.queText.text.ToUpper();
-			c.choosed = (pair[0] == pair[1]) != (n % 4 == 3) ? 0 : 1;
+			Press((pair[0] == pair[1]) != (n % 4 == 3) ? 0 : 1);
 		});
 		JsonData sent = Finish(c, "1016", "75.0%");
 		Assert.Equal("namesame", (string)sent["answerlist"][3]["assessmode"]);
@@ -282,7 +289,7 @@ public class AssessmentTests : SceneTest {
 		PassMatrixController c = Enter<PassMatrixController>(Matrix);
 		Tester(c, 300, n => {
 			int right = (int)Host.Get<JsonData>(c, "CurrentQuestion")["question"][0]["answer"];
-			c.choosed = n % 4 == 3 ? (right + 1) % 6 : right;
+			Press(n % 4 == 3 ? (right + 1) % 6 : right);
 		});
 		Finish(c, "1018", "80.0%");
 		Assert.Equal("120", c.scoretext.text);

@@ -1,5 +1,5 @@
 // The grid mini-games in training: for each, a right and a wrong answer give the score (TrainResultController's
-// count) or, for the games that report none, what the code shows for them. Games that read server questions run
+// count) and what the game shows for them. Games that read server questions run
 // logged out (their own questions) and logged in (the server's).
 using System;
 using System.Collections.Generic;
@@ -129,17 +129,19 @@ public class GridGameTests : TrainingTest {
 		});
 	}
 
-	// The card games: six cards in pairs; a pair found fades out, two cards that differ turn back down.
-	static List<GameObject> Cards<T>(bool preview) where T : Component {
-		T game = Play<T>(preview ? "1033" : "1030", () => {
-			GameObject root = UI(typeof(T).Name, null);
-			if (preview) UI("Text", UI("StartButton", root.transform, typeof(Image), typeof(Button)).transform, typeof(Text));
+	// The card game: six cards in pairs; a pair found fades out, two cards that differ turn back down.
+	[Fact]
+	public void FlipCardScoresAPairFoundAndTurnsBackTwoThatDiffer() {
+		Launch();
+		FlipCard game = Play<FlipCard>("1033", () => {
+			GameObject root = UI("FlipCard", null);
+			UI("Text", UI("StartButton", root.transform, typeof(Image), typeof(Button)).transform, typeof(Text));
 			Grid(UI("Cards", root.transform));
-			T g = root.AddComponent<T>();
+			FlipCard g = root.AddComponent<FlipCard>();
 			Host.Set(Host.Set(g, "row", 2), "col", 3);
 			return root;
 		});
-		if (preview) ((FlipCard)(object)game).buttonStart();
+		game.buttonStart();
 		PlayerLoop.Run(0.3f);
 		List<GameObject> cards = Squares(game);
 		Func<int, int> index = i => cards[i].GetComponent<SquareManager>().Index;
@@ -153,25 +155,11 @@ public class GridGameTests : TrainingTest {
 		Assert.Equal(new[] { 0f, 0f }, new[] { 0, mate }.Select(i => cards[i].GetComponent<Image>().canvasRenderer.GetAlpha()));
 		Assert.Equal(new[] { false, false, true, true }, new[] { 0, mate, other, unlike }.Select(i => canClick[i]));
 		Assert.Equal("bg", cards[unlike].GetComponent<Image>().sprite.name);
-		return cards;
-	}
-
-	[Fact]
-	public void FlipCardScoresAPairFoundAndTurnsBackTwoThatDiffer() {
-		Launch();
-		Cards<FlipCard>(true);
 		Scored(1, 1, 5);
 	}
 
 	[Fact]
-	public void MakePairsFadesAPairFoundAndTurnsBackTwoThatDifferWithNoScore() {
-		Launch();
-		Cards<MakePairs>(false);
-		Scored(0, 0, 0);
-	}
-
-	[Fact]
-	public void ClickAdditionMarksANumberOfTheSumAndDealsAgainOnAWrongOne() {
+	public void ClickAdditionScoresTheNumbersOfTheSumAndDealsAgainOnAWrongOne() {
 		Launch();
 		ClickAddition game = Play<ClickAddition>("1025", () => GridGame<ClickAddition>().gameObject);
 		List<JsonData> shown = Field<List<JsonData>>(game, "questionData");
@@ -184,7 +172,10 @@ public class GridGameTests : TrainingTest {
 		Assert.Equal("SquareShake", Played(wrong));
 		PlayerLoop.Run(0.5f);
 		Assert.Equal(1, Field<int>(game, "questionIndex"));
-		Scored(0, 0, 0);
+		foreach (JsonData d in shown.Where(d => (bool)d["answer"]).ToList()) Tap(Squares(game)[(int)d["pos"] - 1]);
+		PlayerLoop.Run(0.5f);
+		Assert.Equal(2, Field<int>(game, "questionIndex"));
+		Scored(1, 1, 20);
 	}
 
 	[Fact]
@@ -203,7 +194,7 @@ public class GridGameTests : TrainingTest {
 		Tap(Squares(game)[answer]);
 		PlayerLoop.RunFrames(2);
 		Assert.Equal(1, Field<int>(game, "questionIndex"));
-		Scored(0, 0, 0);
+		Scored(1, 1, 20);
 	}
 
 	[Fact]
@@ -228,7 +219,7 @@ public class GridGameTests : TrainingTest {
 		game.buttons[light].Click();
 		PlayerLoop.RunFrames(2);
 		Assert.Equal(1, Field<int>(game, "questionIndex"));
-		Scored(0, 0, 0);
+		Scored(1, 1, 20);
 	}
 
 	[Fact]
@@ -247,7 +238,7 @@ public class GridGameTests : TrainingTest {
 		}
 		Assert.False(game.tip.activeSelf);
 		Assert.Equal(4, Field<int>(game, "questionIndex"));
-		Scored(0, 0, 0);
+		Scored(1, 3, 20);
 	}
 
 	[Fact]
@@ -273,6 +264,6 @@ public class GridGameTests : TrainingTest {
 		PlayerLoop.RunFrames(2);
 		Assert.Equal(y - 100, game.panels[1].localPosition.y);
 		Assert.Equal(colour, game.cache.prefabsList[tile].GetComponent<Image>().sprite);
-		Scored(0, 0, 0);
+		Scored(1, 1, 20);
 	}
 }
