@@ -33,11 +33,11 @@ public class AddFriendClick : MonoBehaviour {
         // Handlers are keyed by this object's name, so two objects with the same name would share
         // or overwrite the same registration.
         BroadcastManager.GetInstance ().register (this.name, "FindFriend", ShowFriendInfo);
-        BroadcastManager.GetInstance ().register (this.name, "RequestFriend", SetAddButton);
+        BroadcastManager.GetInstance ().register (this.name, "RequestAFriend", SetAddButton);
     }
     void OnDestroy() {
         BroadcastManager.GetInstance ().unregister (this.name, "FindFriend");
-        BroadcastManager.GetInstance ().unregister (this.name, "RequestFriend");
+        BroadcastManager.GetInstance ().unregister (this.name, "RequestAFriend");
     }
 
     void Start () {

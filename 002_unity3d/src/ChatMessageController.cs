@@ -139,7 +139,10 @@ public class ChatMessageController : MonoBehaviour
 				}
 				else if(newchatstore.Count > 0)
 				{
-					chatlist.RefreshInfo(newchatstore);
+					for(int i = newchatstore.Count - 1; i >= 0; i--)
+					{
+						chatlist.AddNewMessage(newchatstore[i]);
+					}
 					// New messages go in front so the list stays newest first.
 					List<JsonData> olddata = new List<JsonData>(datalist);
 					datalist.Clear();

@@ -4,8 +4,8 @@
 // 1010 Arithmetic, 1011 EasyCalculate, 1012 Arrow, 1013 HappyGlasses, 1014 Kite, 1015 TrueColor,
 // 1016 DontStepWhite, 1017 NomCat, 1018 TrafficLight, 1019 EquationCompare, 1020 RotateBallController,
 // 1021 ShootArrow, 1022 ShakeMe, 1023 CountFish, 1024 CatchButterfly, 1025 ClickAddition, 1026 OneBack,
-// 1027 UniqueSymbols, 1028 FruitController, 1029 ClockController, 1030 MakePairs, 1031 MahjongOrder,
-// 1032 DoubleJuggle, 1033 FlipCard, 1034 Okey, 1035 FoodLover
+// 1027 UniqueSymbols, 1028 FruitController, 1029 ClockController, 1032 DoubleJuggle, 1033 FlipCard, 1034 Okey,
+// 1035 FoodLover
 using System;
 using System.Collections.Generic;
 using System.Globalization;

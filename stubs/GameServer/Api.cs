@@ -49,12 +49,14 @@ namespace GameServer {
 		static readonly string[] Abilities = { "speed", "memory", "calc", "psolving", "flexi", "focus" };
 		static readonly string[] LevelNames = { "新手", "学徒", "见习", "入门", "进阶", "熟练", "精通", "大师", "宗师", "传奇" };
 		static readonly int[] LevelExp = { 0, 100, 300, 600, 1000, 1500, 2100, 2800, 3600, 4500 };
-		// gmid, name, ability index, points for a correct / wrong answer: the client's GameList.txt.
+		// gmid, name, ability index, points for a correct / wrong answer: the client's GameList.txt (配对 1030 and
+		// 麻将排序 1031 are not offered).
 		internal static readonly (string Id, string Name, int Ability, int Correct, int Wrong)[] GameList =
 			("顺序点击 1,逆序点击 1,记忆矩阵 1,旋转记忆 1,立体旋转记忆 1,颜色计数 5,数字比较 2,石头剪刀布 4,数字排序 0,符号填空 2,快速计算 2,箭头 4,"
 			+ "开心眼镜 4,放风筝 4,真假颜色 5,不踩白块 0,猫狗吃食 5,红绿灯 0,等式比较 2,旋转小球 1,射箭 0,摇一摇 0,数鱼 5,捉蝴蝶 0,点击加法 2,"
 			+ "一步回溯 1,独一无二 5,水果分类 3,燃烧的时钟 0,配对 1,麻将排序 3,双球杂耍 5,翻牌 1,弹球 0,吃货 1").Split(',')
-			.Select((g, i) => ((1001 + i).ToString(), g.Split(' ')[0], int.Parse(g.Split(' ')[1]), 20, -15)).ToArray();
+			.Select((g, i) => ((1001 + i).ToString(), g.Split(' ')[0], int.Parse(g.Split(' ')[1]), 20, -15))
+			.Where(g => g.Item1 != "1030" && g.Item1 != "1031").ToArray();
 
 		public static void Reset() {
 			lock (gate) {

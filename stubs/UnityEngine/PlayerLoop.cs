@@ -229,11 +229,13 @@ namespace UnityEngine {
 				List<GameObject> tree = new List<GameObject>();
 				Subtree(g, tree);
 				foreach (GameObject x in tree) foreach (Component c in x.components) Disable(c);
+				foreach (GameObject x in tree) foreach (Component c in x.components) Destroying(c);
 				foreach (GameObject x in tree) foreach (Component c in x.components) Finish(c);
 				foreach (GameObject x in tree) { x.destroyed = true; objects.Remove(x); }
 				if (g.transformComponent.parentTransform != null) g.transformComponent.parentTransform.children.Remove(g.transformComponent);
 			} else if (o is Component c) {
 				Disable(c);
+				Destroying(c);
 				Finish(c);
 				c.owner.components.Remove(c);
 			} else {
@@ -249,10 +251,13 @@ namespace UnityEngine {
 			c.enabledState = false;
 			if (c is MonoBehaviour mb) Call(mb, "OnDisable", null);
 		}
+		// OnDestroy runs on every component of a destroyed tree before any is marked, so each can still find the others.
+		static void Destroying(Component c) {
+			if (!c.destroyed && c is MonoBehaviour mb && mb.awakened) Call(mb, "OnDestroy", null);
+		}
 		static void Finish(Component c) {
 			if (c.destroyed) return;
 			if (c is MonoBehaviour mb) {
-				if (mb.awakened) Call(mb, "OnDestroy", null);
 				StopCoroutines(mb, x => true);
 				invokes.RemoveAll(i => i.owner == mb);
 			}

@@ -88,6 +88,7 @@ public class MoreGameTests : TrainingTest {
 			Assert.Equal("SquareShake", tiles[0].GetComponent<Animation>().lastPlayed);
 			Finger(game.gameObject, right);
 			Scored(1, 1, 20);
+			Ended(game);
 		});
 	}
 

@@ -177,6 +177,7 @@ public class PlayGameTests : TrainingTest {
 		PlayerLoop.RunFrames(2);
 		Assert.True(next == null && clocks()[0].isOnFire && clocks().Length == 2);
 		Scored(0, 0, 0);
+		Ended(game);
 	}
 
 	[Fact]

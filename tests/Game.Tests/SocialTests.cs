@@ -166,11 +166,14 @@ public class SocialTests : SceneTest {
 		Assert.Equal(lm.user.invitecode, add.username.text);
 		Find(add, "nobody@example.com", "我没有找到");
 		Assert.False(add.add.interactable);
-		Find(add, code, bobnick);
-		Assert.Equal(code, Api.Received("searchuserbycode")[0]["code"]);
+		Find(add, lm.user.invitecode, lm.user.nickname);
 		add.AddClick();
-		Assert.True(PlayerLoop.RunUntil(() => Api.Received("requestfriend").Count == 1));
-		Assert.Equal(bob, Api.Received("requestfriend")[0]["friend_guid"]);
+		Assert.True(PlayerLoop.RunUntil(() => add.add.interactable));	// refused (oneself): it can be tried again
+		Find(add, code, bobnick);
+		Assert.Equal(code, Api.Received("searchuserbycode").Last()["code"]);
+		add.AddClick();
+		Assert.True(PlayerLoop.RunUntil(() => Api.Received("requestfriend").Count == 2));
+		Assert.Equal(bob, Api.Received("requestfriend")[1]["friend_guid"]);
 		Assert.Single(Api.Pushes[bob]);
 
 		SwitchTo("bob@example.com", false);
@@ -390,10 +393,12 @@ public class SocialTests : SceneTest {
 		Pull(view, -100000);
 		Assert.True(PlayerLoop.RunUntil(() => received().Length == 12));
 		Assert.Contains("m0", received());
-		Call("senduserinboxmsg", "accesstoken", S(bob, "accesstoken"), "guid", lm.user.guid, "message", "news");
+		foreach (string news in new[] { "news1", "news2" }) Call("senduserinboxmsg", "accesstoken", S(bob, "accesstoken"), "guid", lm.user.guid, "message", news);
 		Pull(view, 100000);
-		Assert.True(PlayerLoop.RunUntil(() => received().Contains("news")));
-		Assert.Equal(13, received().Length);
+		Assert.True(PlayerLoop.RunUntil(() => received().Contains("news2")));
+		Assert.Equal(14, received().Length);
+		System.Func<string, float> y = text => view.GetComponentsInChildren<MessagePrefabUI>().Single(b => b.GetComponentInChildren<Text>()?.text == text).tran.anchoredPosition.y;
+		Assert.True(y("hello") > y("news1") && y("news1") > y("news2"));	// at the bottom, oldest first
 
 		BroadcastManager.GetInstance().BroadCast("CleanChatUI", new JsonData());
 		PlayerLoop.RunFrames(1);

@@ -61,6 +61,13 @@ public abstract class TrainingTest : SceneTest {
 		Assert.Equal(new[] { right, wrong, score }, new[] { Host.Get<int>(r, "correctCount"), Host.Get<int>(r, "wrongCount"), Host.Get<int>(r, "localScore") });
 	}
 
+	/// <summary>Plays out the game's time: the game is taken down, and nothing throws.</summary>
+	protected static void Ended(Component game) {
+		PlayerLoop.TimeFactor = 100;
+		Assert.True(PlayerLoop.RunUntil(() => game == null, 60));
+		Assert.Empty(PlayerLoop.Exceptions);
+	}
+
 	protected static void Tap(GameObject o) { o.GetComponent<EventTrigger>().OnPointerDown(new PointerEventData()); }
 
 	protected static T[] Many<T>(int n, Transform parent) where T : Component {
