@@ -145,6 +145,7 @@ public static class StartScene {
 		GameObject launch = Host.Canvas("LaunchCanvas", null);
 		Host.UI<LoginPanelAnimation>("LoginPanel", launch.transform);
 		Host.Script<BrainpkDev>("DevLabel", launch.transform);
+		Host.Script<VersionAndTips>("VersionAndTips", launch.transform);
 	}
 
 	/// <summary>A page of the menu canvas, registering itself under its "pagename".</summary>

@@ -108,9 +108,13 @@ public class AccountTests : SceneTest {
 		Restart();
 		RectTransform panel = (RectTransform)GameObject.Find("LoginPanel").transform;
 		panel.anchoredPosition = new Vector2(0, -2000);
+		VersionAndTips tips = UnityEngine.Object.FindObjectOfType<VersionAndTips>();
+		Assert.True(PlayerLoop.RunUntil(() => tips.tipstext.text != ""));
+		Assert.StartsWith("V ", tips.versiontext.text);
 		Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<PW_NoReply>() != null, 20));
 		Assert.Equal("自动登录超时", NoReplyText());
 		Assert.Equal(Vector2.zero, panel.anchoredPosition);
+		Assert.False(tips.tipstext.gameObject.activeSelf);	// the login panel hides the version and tip
 		Assert.False(lm.LoginState);
 	}
 

@@ -118,7 +118,10 @@ public class TrainingTests : TrainingTest {
 			Host.Objects(table).gameObject.AddComponent<GameTableController>();
 		});
 		sm.ToGamesPage();
-		UnityEngine.Object.FindObjectsOfType<ItemForGameTable>().Single(i => i.gamename.text == "颜色计数").Click();
+		ItemForGameTable[] games = UnityEngine.Object.FindObjectsOfType<ItemForGameTable>();
+		Assert.Equal(33, games.Length);	// all but 配对 and 麻将排序, which have nothing to score or play
+		Assert.DoesNotContain(games, i => i.gamename.text == "配对" || i.gamename.text == "麻将排序");
+		games.Single(i => i.gamename.text == "颜色计数").Click();
 		TrainController tc = PressStart();
 		Assert.Equal("颜色计数", GameObject.Find("traintitle").GetComponent<Text>().text);
 		Assert.Equal("6", Api.Received("getquestion")[0]["level"]);
