@@ -141,6 +141,7 @@ public class SocialTests : SceneTest {
 	}
 
 	static void Find(AddFriendClick add, string text, string shown) {
+		add.nickname.text = "";
 		add.WriteFriendUsername(text);
 		add.BeginFindFriend();
 		Assert.True(PlayerLoop.RunUntil(() => add.nickname.text == shown));
