@@ -302,8 +302,9 @@ namespace GameServer {
 				return new JsonObject { [key] = u.Settings.TryGetValue(key, out var s) ? s : "{}" };
 			}
 			case "setusersettings": {
-				// Right after sign-up the client sends the new account's defaults by username, before its login answers.
-				var u = F("accesstoken") == "" && names.TryGetValue(F("username").Trim().ToLowerInvariant(), out var ng) ? users[ng] : Me();
+				// Right after sign-up the client sends the new account's defaults by username, before its login answers
+				// (with no token yet, or the revoked one of the user who logged out before).
+				var u = !tokens.ContainsKey(F("accesstoken")) && names.TryGetValue(F("username").Trim().ToLowerInvariant(), out var ng) ? users[ng] : Me();
 				if (F("data") == "") throw new Fail(5002);
 				try { JsonNode.Parse(F("data")); } catch (JsonException) { throw new Fail(5002); }
 				u.Settings[F("key") != "" ? F("key") : "settings"] = F("data");

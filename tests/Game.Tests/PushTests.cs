@@ -32,6 +32,7 @@ public class PushTests : SceneTest {
 		LoginManager.GetInstance().Logout();
 		PlayerLoop.RunUntil(() => !LoginManager.GetInstance().LoginState);
 		SignUp("ann@example.com");
+		Assert.NotEqual("设置失败", PopupManager.GetInstance().noreply.messagetext.text);	// the new account's default settings are kept
 		Push(bob, 1);
 		Push(bob, 1);
 		Deliver(bob, "recvMessage");
