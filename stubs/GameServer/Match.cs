@@ -127,8 +127,8 @@ namespace GameServer {
 		}
 
 		// A token without a target is a friend PK (inviter and invitee alike): the two holders of one token are paired.
-		// Anything else is a random match, a challenge from the rank or challenger list too (a fresh token plus a
-		// target id: nobody else holds that token, and the target is not told).
+		// Anything else waits for a match: a challenge from the rank or challenger list (a fresh token plus a target id;
+		// the target is not told) only with its target, a random one with anyone but another player's challenger (its own first).
 		static void Join(Player p, JsonNode data) {
 			if (p.Room != null || !(data is JsonObject o)) return;
 			Drop(p);
@@ -145,7 +145,7 @@ namespace GameServer {
 			if (p.Token != "" && p.Target == "") {
 				if (!invited.Remove(p.Token, out q)) { invited[p.Token] = p; return; }
 			} else {
-				q = waiting.FirstOrDefault();
+				q = waiting.Where(w => (p.Target == "" || p.Target == w.Id) && (w.Target == "" || w.Target == p.Id)).OrderBy(w => w.Target == "").FirstOrDefault();
 				if (q == null) { waiting.Add(p); return; }
 				waiting.Remove(q);
 			}

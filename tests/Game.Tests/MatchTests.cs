@@ -322,8 +322,13 @@ public class MatchTests : TrainingTest {
 		row["info"] = challenges["infomap"][guid]["info"];
 		BroadcastManager.GetInstance().BroadCast("ShowChallengerWindow", row);
 		Assert.Equal(new[] { "20", "30" }, new[] { challenger.selfscore.text, challenger.peerscore.text });
-		waiting = new Opponent(guid);
+		// Carol, waiting for anyone, is not met: the challenge waits for Bob.
+		Opponent carol = new Opponent("carol");
 		challenger.PKClick();
+		Assert.True(Until(() => Find<GameController>() is GameController g && Host.Get<bool>(g, "WaitSwitch")));
+		PlayerLoop.Run(2);
+		Assert.Empty(carol.Got);
+		waiting = new Opponent(guid);
 		Assert.True(Until(() => Against("Bob") && waiting.Got.Any(m => m.type == "matched")));
 		Assert.Equal(guid, waiting.Last("matched")["targetid"].ToString());
 		Assert.NotEqual(token, waiting.Last("matched")["pktoken"].ToString());
