@@ -79,7 +79,10 @@ public class ProfileTests : SceneTest {
 			Assert.Equal("openid-" + platform, Api.Received(api).Last()["openid"]);
 			Assert.Equal(token + platform, Api.Received(api).Last()["token"]);
 			Assert.EndsWith("/" + platform + ".png", PlayerPrefs.GetString("PortraitUrl"));
+			Assert.True(PlayerLoop.RunUntil(() => Api.Received("updateuserinfo").Any(f => f["headimguri"] == PlayerPrefs.GetString("PortraitUrl"))));
 		}
+		// Each new account uploads the platform's avatar; the first also takes the platform's nickname.
+		Assert.Equal("nick-WeChatTimeline", Api.Received("updateuserinfo")[0]["nickname"]);
 		// The next start signs in by itself with the platform's saved credential.
 		string guid = lm.user.guid;
 		Restart();
