@@ -118,6 +118,9 @@ namespace GameServer {
 				if (openid == "") throw new Fail(3001);
 				if (!oauth.TryGetValue(platform + ":" + openid, out var g)) {
 					var nu = NewUser(platform + "_" + openid, null);
+					// No nickname (the client takes the platform's) and the platform's avatar, at the sign-in stand-in's address.
+					nu.Info.Remove("nickname");
+					nu.Info["headimguri"] = "http://static.example/avatar/" + (platform == "wechat" ? "WeChatTimeline" : platform == "qq" ? "QZone" : "SinaWeibo") + ".png";
 					oauth[platform + ":" + openid] = g = nu.Guid;
 				}
 				return LoginResult(users[g]);
@@ -304,8 +307,9 @@ namespace GameServer {
 				return new JsonObject { [key] = u.Settings.TryGetValue(key, out var s) ? s : "{}" };
 			}
 			case "setusersettings": {
-				// Right after sign-up the client sends the new account's defaults by username, before its login answers.
-				var u = F("accesstoken") == "" && names.TryGetValue(F("username").Trim().ToLowerInvariant(), out var ng) ? users[ng] : Me();
+				// Right after sign-up the client sends the new account's defaults by username, before its login answers
+				// (with no token yet, or the revoked one of the user who logged out before).
+				var u = !tokens.ContainsKey(F("accesstoken")) && names.TryGetValue(F("username").Trim().ToLowerInvariant(), out var ng) ? users[ng] : Me();
 				if (F("data") == "") throw new Fail(5002);
 				try { JsonNode.Parse(F("data")); } catch (JsonException) { throw new Fail(5002); }
 				u.Settings[F("key") != "" ? F("key") : "settings"] = F("data");
