@@ -281,6 +281,8 @@ public class SSTGameController : AssessmentTest
 		lightbtn=Global.LoadSprite("Assessment/abgbtnl");
 		//试次区块数目
 		questionlist=new List<int>{0,1,1,1,1,1,1,1,1,1,1,2,2,2,2,2,2,2,2,2,2};
+		//21个区块,每块16个试次
+		totalquenumber=336;
 	}
 	#endregion
 	
@@ -483,6 +485,17 @@ public class SSTGameController : AssessmentTest
 
 		trialnumber=(int)data["trialnumber"];
 		restartedtrial="no";
+		GOstimulus=data["GOstimulus"].ToString();
+		stoptrialseries=(int)data["stopptrialseries"];
+		nominalssd=(int)data["nominalssd"];
+		measuredssd=-1;
+
+		//prestimulusdelay后在中心显示箭头
+		centerimg.gameObject.SetActive(false);
+		yield return new WaitForSeconds((int)data["prestimulusdelay"]/1000f);
+		curtexture=GOstimulus=="left"?leftarrow:rightarrow;
+		centerimg.sprite=curtexture;
+		centerimg.gameObject.SetActive(true);
 
 		//wait for user response
 
@@ -491,15 +504,40 @@ public class SSTGameController : AssessmentTest
 
 		while(choosed==0)
 		{
+			//停止试次：到nominalssd响停止信号(负的ssd随箭头响)，measuredssd记实际时刻
+			if(stoptrialseries>=0&&measuredssd==-1&&reactiontime>=nominalssd)
+			{
+				SoundManager.GetInstance().Ticks();
+				measuredssd=(int)reactiontime;
+			}
 			reactiontime+=Time.deltaTime*1000;
 			
-			//trail长达2100ms未响应,按错误处理
+			//trail长达2100ms未响应,记为未按键
 			if(reactiontime>=responsedurationallowed)
 			{
 				choosed=-1;
 			}
 			yield return null;
 		}
+
+		//1左键,2右键
+		buttonresponse=choosed==1?"left":choosed==2?"right":"none";
+		treactiontime=(int)reactiontime;
+		falledstop=stoptrialseries>=0&&choosed!=-1?"yes":"no";
+		//go试次按箭头方向为正确,停止试次不按为正确
+		trialresponse=(stoptrialseries>=0?choosed==-1:buttonresponse==GOstimulus)?"correct":"incorrect";
+		if(trialresponse=="correct")
+		{
+			correctnumber++;
+			correcttime+=reactiontime;
+		}
+		data["restartedtrial"]=restartedtrial;
+		data["buttonresponse"]=buttonresponse;
+		data["treactiontime"]=treactiontime;
+		data["trialresponse"]=trialresponse;
+		data["measuredssd"]=measuredssd;
+		data["falledstop"]=falledstop;
+		RecordOperate(data);
 
 		//隐藏中心区域
 		centerimg.gameObject.SetActive(false);

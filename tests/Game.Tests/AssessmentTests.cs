@@ -192,11 +192,20 @@ public class AssessmentTests : SceneTest {
 	[Fact]
 	public void StopSignalRunsItsTwentyOneSubBlocks() {
 		SSTGameController c = Enter<SSTGameController>();
-		Tester(c, 300, n => Press(n % 4 == 3 ? 2 : 1));
-		Assert.True(PlayerLoop.RunUntil(() => c.ResultPanel.activeSelf, 120));
-		Assert.True(PlayerLoop.RunUntil(() => Api.Received("uploadassessmentdata").Count == 1));
-		Assert.Contains("\"assessmentid\":\"1012\"", Api.Received("uploadassessmentdata")[0]["json"]);
-		Assert.Equal(21 * 16, Host.Get<int>(c, "curquenumber"));
+		// The arrow's way, but wrong on every 4th trial of the first block; stop trials 0 and 2 of a block withheld, 1 and 3 pressed.
+		Tester(c, 300, n => {
+			if (!c.centerimg.gameObject.activeSelf) return;
+			int trial = Host.Get<int>(c, "trialnumber"), stop = (int)Host.Get<JsonData>(c, "CurrentQuestion")["question"][trial - 1]["stopptrialseries"];
+			if (stop % 2 == 0) return;
+			Press(c.centerimg.sprite.name.EndsWith("leftarrow") != (Host.Get<int>(c, "blockindex") == 1 && trial % 4 == 0) ? 1 : 2);
+		});
+		JsonData sent = Finish(c, "1012", "86.9%");
+		Assert.Equal("130", c.scoretext.text);
+		List<JsonData> trials = Enumerable.Range(0, 21 * 16).Select(i => sent["answerlist"][i / 16]["question"][i % 16]).ToList();
+		Assert.Equal(40, trials.Count(q => (string)q["falledstop"] == "yes" && (string)q["trialresponse"] == "incorrect"));
+		// A withheld stop hears the signal at its ssd (a negative one with the arrow), within a frame (at most 1/3 s here).
+		Assert.All(trials.Where(q => (int)q["stopptrialseries"] % 2 == 0), q => Assert.InRange((int)q["measuredssd"], Math.Max((int)q["nominalssd"], 0), Math.Max((int)q["nominalssd"], 0) + 340));
+		Assert.Empty(PlayerLoop.Exceptions);
 	}
 
 	[Fact]
