@@ -547,6 +547,7 @@ public class ASTGameController : AssessmentTest
             if (reactiontime >= 2100)
             {
                 choosed = -1;
+                reactiontime = 2100;
             }
             yield return null;
         }
@@ -562,7 +563,7 @@ public class ASTGameController : AssessmentTest
         {
             buttonpressed = "none";
         }
-        // A timeout reaches exactly 2100, which is not greater than 2100, so it falls through and
+        // A timeout is set to exactly 2100, which is not greater than 2100, so it falls through and
         // is judged against correctchoice. "none" never matches, so a timeout records as
         // incorrect.
         if (reactiontime < 100 || reactiontime > 2100)

@@ -108,10 +108,11 @@ public class AssessmentTests : SceneTest {
 		Tester(c, 300, n => {
 			Image img = new[] { c.leftimg, c.centerimg, c.rightimg }.First(i => i.gameObject.activeSelf);
 			bool left = c.qtext.text == "方向" ? img.sprite.name.EndsWith("leftarrow") : img == c.leftimg;
-			Press(left != (n % 4 == 3) ? 1 : 2);
+			int k = Host.Get<int>(c, "trialnumber");	// a quarter answered wrong, a quarter left to time out
+			if (k % 4 != 2) Press(left != (k % 4 == 3) ? 1 : 2);
 		});
-		JsonData sent = Finish(c, "1001", "75.0%");
-		Assert.Equal("112", c.scoretext.text);
+		JsonData sent = Finish(c, "1001", "50.0%");
+		Assert.Equal("75", c.scoretext.text);
 		Assert.Equal(7, sent["answerlist"].Count);
 		Assert.Equal(80, sent["answerlist"][6]["question"].Count);
 	}
