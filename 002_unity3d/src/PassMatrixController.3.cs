@@ -11,8 +11,9 @@ using UnityEngine.UI;
 /// (v + id) % 7 in its cell. Each row starts from its own random figure and each step right applies the
 /// puzzle's rule: ids 1-9 map every value by one changerule (2x2 grid, values 0-3), ids 10-18 apply the
 /// ChangeEffect modes of GetRandomModeOrder (3x3 grid, values 0-2), ids 19-27 map by a changerule and then
-/// turn the ring of the 4x4 grid with one of ChangeEffect modes 0-4. The other choices each differ from
-/// the answer in one cell.
+/// turn the ring of the 4x4 grid with one of ChangeEffect modes 0-4. Each other choice is the figure
+/// before the "?" stepped by another rule drawn the same way, so the answer looks like any of them (after
+/// 100 such draws, as when that figure is all one value, a drawn figure with one cell changed).
 /// </summary>
 public partial class PassMatrixController : AssessmentTest
 {
@@ -44,12 +45,8 @@ public partial class PassMatrixController : AssessmentTest
 		int grid = mode <= 9 ? 4 : (mode <= 18 ? 9 : 16);
 		int values = grid == 9 ? 3 : 4;
 		clockwise = grid == 4 ? new int[] { 0, 1, 3, 2 } : (grid == 9 ? new int[] { 0, 1, 2, 5, 8, 7, 6, 3 } : new int[] { 0, 1, 2, 3, 7, 11, 15, 14, 13, 12, 8, 4 });
-		List<int> rule = grid == 9 ? null : changerule[Random.Range(0, changerule.Count)];
-		List<int> modes = grid == 9 ? GetRandomModeOrder() : new List<int>();
-		if (grid == 16)
-		{
-			modes.Add(Random.Range(0, 5));
-		}
+		List<int> rule, modes;
+		DrawRule(grid, out rule, out modes);
 
 		JsonData q = new JsonData();
 		q["matrixid"] = mode;
@@ -57,7 +54,7 @@ public partial class PassMatrixController : AssessmentTest
 		q["rule"] = rule == null ? "none" : Global.ArrayToString(rule);
 		q["modes"] = Global.ArrayToString(modes);
 		q["matrix"] = new JsonData();
-		List<int> figure = null;
+		List<int> figure = null, before = null;
 		for (int i = 0; i < 9; i++)
 		{
 			if (i % 3 == 0)
@@ -70,16 +67,8 @@ public partial class PassMatrixController : AssessmentTest
 			}
 			else
 			{
-				List<int> next = new List<int>();
-				foreach (int v in figure)
-				{
-					next.Add(rule == null ? v : rule[v]);
-				}
-				foreach (int m in modes)
-				{
-					next = ChangeEffect(next, m);
-				}
-				figure = next;
+				before = figure;
+				figure = Step(figure, rule, modes);
 			}
 			if (i < 8)
 			{
@@ -87,13 +76,18 @@ public partial class PassMatrixController : AssessmentTest
 			}
 		}
 
-		//答案与只差一格的干扰项
+		//答案与别的规则给出的干扰项
 		List<string> options = new List<string> { Global.ArrayToString(figure) };
-		while (options.Count < choicenumber)
+		for (int tries = 0; options.Count < choicenumber; tries++)
 		{
-			List<int> other = new List<int>(figure);
-			int cell = Random.Range(0, grid);
-			other[cell] = (other[cell] + Random.Range(1, values)) % values;
+			List<int> otherrule, othermodes;
+			DrawRule(grid, out otherrule, out othermodes);
+			List<int> other = Step(before, otherrule, othermodes);
+			if (tries >= 100)
+			{
+				int cell = Random.Range(0, grid);
+				other[cell] = (other[cell] + Random.Range(1, values)) % values;
+			}
 			if (!options.Contains(Global.ArrayToString(other)))
 			{
 				options.Add(Global.ArrayToString(other));
@@ -116,6 +110,36 @@ public partial class PassMatrixController : AssessmentTest
 		ques["question"] = new JsonData();
 		ques["question"].Add(q);
 		return ques;
+	}
+
+	/// <summary>
+	/// A rule as the grid's puzzles take it: a changerule (2x2, 4x4; none for 3x3) and the ChangeEffect modes.
+	/// </summary>
+	void DrawRule(int grid, out List<int> rule, out List<int> modes)
+	{
+		rule = grid == 9 ? null : changerule[Random.Range(0, changerule.Count)];
+		modes = grid == 9 ? GetRandomModeOrder() : new List<int>();
+		if (grid == 16)
+		{
+			modes.Add(Random.Range(0, 5));
+		}
+	}
+
+	/// <summary>
+	/// One step right: every value mapped by the rule, then the modes in turn.
+	/// </summary>
+	List<int> Step(List<int> figure, List<int> rule, List<int> modes)
+	{
+		List<int> next = new List<int>();
+		foreach (int v in figure)
+		{
+			next.Add(rule == null ? v : rule[v]);
+		}
+		foreach (int m in modes)
+		{
+			next = ChangeEffect(next, m);
+		}
+		return next;
 	}
 
 	public override IEnumerator ShowSingleQuestion(JsonData data)

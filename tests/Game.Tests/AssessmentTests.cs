@@ -270,12 +270,14 @@ public class AssessmentTests : SceneTest {
 		PassMatrixController c = null;
 		PlayerLoop.Build(() => Matrix(c = Host.Script<PassMatrixController>("Matrix", null)));
 		MethodInfo effect = typeof(PassMatrixController).GetMethod("ChangeEffect", BindingFlags.NonPublic | BindingFlags.Instance);
+		int near = 0;	// puzzles whose answer is the choice differing in fewest cells from the others
 		for (int id = 1; id <= 27; id++) {
 			JsonData q = c.CreatQuestion(1, id)["question"][0];
 			List<int> rule = (string)q["rule"] == "none" ? null : Ints(q["rule"]);
 			List<string> choices = Enumerable.Range(0, 6).Select(i => (string)q["choices"][i]).ToList();
 			List<string> cells = Enumerable.Range(0, 8).Select(i => (string)q["matrix"][i]).Append(choices[(int)q["answer"]]).ToList();
 			Assert.Equal(6, choices.Distinct().Count());
+			if (choices.OrderBy(x => choices.Sum(y => x.Zip(y, (a, b) => a != b ? 1 : 0).Sum())).First() == cells[8]) near++;
 			for (int i = 0; i < 9; i++) {
 				if (i % 3 == 0) continue;
 				List<int> next = Ints(cells[i - 1]).Select(v => rule == null ? v : rule[v]).ToList();
@@ -283,6 +285,7 @@ public class AssessmentTests : SceneTest {
 				Assert.Equal(cells[i], Global.ArrayToString(next));
 			}
 		}
+		Assert.True(near < 9);	// as by chance (1 in 6), not every time
 	}
 
 	[Fact]
