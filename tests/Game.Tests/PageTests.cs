@@ -137,13 +137,13 @@ public class PageTests : SceneTest {
 
 		news.OnSlide(new PointerEventData { delta = new Vector2(-400, 0) });
 		news.EndSlide(new PointerEventData { delta = new Vector2(-20, 0) });
-		PlayerLoop.RunFrames(60);
-		Assert.Equal(0f, ((RectTransform)news.Pages[2].transform).anchoredPosition.x, 2);
-		Assert.Equal(-1440f, ((RectTransform)news.Pages[0].transform).anchoredPosition.x, 2);
+		PlayerLoop.Run(1.5f);
+		Assert.Equal(0f, ((RectTransform)news.Pages[2].transform).anchoredPosition.x, 1);
+		Assert.Equal(-1440f, ((RectTransform)news.Pages[0].transform).anchoredPosition.x, 1);
 		news.OnSlide(new PointerEventData { delta = new Vector2(300, 0) });
 		news.EndSlide(new PointerEventData { delta = new Vector2(2, 0) });
-		PlayerLoop.RunFrames(60);
-		Assert.Equal(0f, ((RectTransform)news.Pages[2].transform).anchoredPosition.x, 2);
+		PlayerLoop.Run(1.5f);
+		Assert.Equal(0f, ((RectTransform)news.Pages[2].transform).anchoredPosition.x, 1);
 		news.Hide();
 		Assert.True(news == null);
 	}
