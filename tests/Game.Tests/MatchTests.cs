@@ -154,7 +154,7 @@ public class MatchTests : TrainingTest {
 		// J22: the opponent asked to be a friend: push code 1, then the request; the button is spent.
 		Button add = Find<AddFriend>().GetComponent<Button>();
 		add.Click();
-		Assert.True(Until(() => !add.interactable));
+		Assert.True(Until(() => !add.interactable && Api.Pushes.ContainsKey(bob.Guid)));
 		Assert.Equal(1, (int)JsonMapper.ToObject(Api.Pushes[bob.Guid].Single()["payload"])["code"]);
 		Assert.Equal(bob.Guid, Api.Received("requestfriend").Single()["friend_guid"]);
 	}
@@ -247,7 +247,7 @@ public class MatchTests : TrainingTest {
 		sm.ToFriendPage();
 		BroadcastManager.GetInstance().BroadCast("ShowFriendWindow", Call("searchuserone", "accesstoken", bob["accesstoken"].ToString(), "name", "bob@example.com"));
 		window.PKClick();
-		Assert.True(Until(() => Application.loadedLevelName == "PKPage"));
+		Assert.True(Until(() => Application.loadedLevelName == "PKPage" && Api.Pushes.ContainsKey(guid)));
 		float start = Time.time;
 		JsonData push = JsonMapper.ToObject(Api.Pushes[guid].Single()["payload"]);
 		string token = push["pktoken"].ToString();

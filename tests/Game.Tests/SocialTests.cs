@@ -129,8 +129,7 @@ public class SocialTests : SceneTest {
 		ask.Choose(1);
 		Assert.True(PlayerLoop.RunUntil(() => Api.Received("removefriend").Count == 1));
 		Assert.Equal(S(friends[0], "guid"), Api.Received("removefriend")[0]["friend_guid"]);
-		PlayerLoop.RunFrames(2);
-		Assert.Equal(Nick(friends[1]), Row<FreeItemUIForFriends>(list, 0).TNickName.text);
+		Assert.True(PlayerLoop.RunUntil(() => Row<FreeItemUIForFriends>(list, 0).TNickName.text == Nick(friends[1])));
 
 		Tap(list, 0);
 		Assert.True(window.window.activeSelf);
@@ -173,7 +172,7 @@ public class SocialTests : SceneTest {
 		Find(add, code, bobnick);
 		Assert.Equal(code, Api.Received("searchuserbycode").Last()["code"]);
 		add.AddClick();
-		Assert.True(PlayerLoop.RunUntil(() => Api.Received("requestfriend").Count == 2));
+		Assert.True(PlayerLoop.RunUntil(() => Api.Received("requestfriend").Count == 2 && Api.Pushes.ContainsKey(bob)));
 		Assert.Equal(bob, Api.Received("requestfriend")[1]["friend_guid"]);
 		Assert.Single(Api.Pushes[bob]);
 
