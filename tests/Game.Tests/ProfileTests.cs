@@ -222,9 +222,8 @@ public class ProfileTests : SceneTest {
 		Assert.True(PlayerLoop.RunUntil(() => Api.Received("uploaddata").Count == 1));
 		sm.ToHomePage();
 		LineUIForLine line = charts.GetComponent<DrawLineAreaAndTextNew>().line;
-		Assert.True(PlayerLoop.RunUntil(() => info.rank.text == "1" && line.GetComponentsInChildren<PointButton>().Select(b => b.labletext.text).LastOrDefault() == "20"));
-		Assert.Equal(lm.user.nickname, info.nickname.text);
-		Assert.Equal("新手", info.grade.text);
+		Assert.True(PlayerLoop.RunUntil(() => info.rank.text == "1" && info.nickname.text == lm.user.nickname && info.grade.text == "新手"
+			&& line.GetComponentsInChildren<PointButton>().Select(b => b.labletext.text).LastOrDefault() == "20"));
 		// Speed 210 of the next-but-one level's 320, the other abilities 200: the spider's six parts.
 		DrawSpiderPolygonNew spider = charts.GetComponent<DrawSpiderAndTextNew>().polygon;
 		Assert.Equal(new[] { .65625f, .625f, .625f, .625f, .625f, .65625f },
@@ -279,6 +278,7 @@ public class ProfileTests : SceneTest {
 
 	// The saved stamina clock set back, as if the program had been closed that long.
 	static void Age(int seconds) {
+		Assert.True(PlayerLoop.RunUntil(() => PlayerLoop.PendingRequests == 0));	// no earlier upload lands after this one
 		JsonData s = JsonMapper.ToObject(PlayerPrefs.GetString("SettingData"));
 		s["recovertime"] = DateTime.ParseExact((string)s["recovertime"], "yyyy-MM-dd HH:mm:ss", null).AddSeconds(-seconds).ToString("yyyy-MM-dd HH:mm:ss");
 		PlayerPrefs.SetString("SettingData", s.ToJson());
