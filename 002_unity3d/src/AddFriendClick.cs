@@ -120,7 +120,7 @@ public class AddFriendClick : MonoBehaviour {
     public void SetAddButton(JsonData data) {
         // Replies that arrive while the popup is hidden are ignored, so the button state is not
         // changed behind a closed window.
-        if (!this.isActiveAndEnabled) {
+        if (!this.isActiveAndEnabled || !data.Keys.Contains ("error")) {
             return;
         }
         // Error 0 means the request was accepted, so the button stays disabled to stop a duplicate

@@ -237,22 +237,47 @@ public class GridManagerNew
 			Question q = new Question();
 			q.row = q.col = side(level);
 			q.count = 5 + level;
-			int answers = 2 + level / 2, target = 0;
-			List<int> pos = pick(q.row * q.col, q.count);
+			int answers = 2 + level / 2, target;
+			List<int> pos = pick(q.row * q.col, q.count), nums = new List<int>();
+			//drawn again until no other set of the shown numbers adds up to target
+			do
+			{
+				nums.Clear();
+				target = 0;
+				for (int t = 0; t < q.count; t++)
+				{
+					nums.Add(Random.Range(1, 10));
+					target += t < answers ? nums[t] : 0;
+				}
+			} while (sums(nums, target) > 1);
 			q.data3["data"] = new JsonData();
 			for (int t = 0; t < q.count; t++)
 			{
 				JsonData d = new JsonData();
 				d["pos"] = pos[t] + 1;
-				d["num"] = Random.Range(1, 10);
+				d["num"] = nums[t];
 				d["answer"] = t < answers;
-				target += t < answers ? (int)d["num"] : 0;
 				q.data3["data"].Add(d);
 			}
 			q.data3["count"] = answers;
 			q.data3["target"] = target;
 			return q;
 		});
+	}
+
+	//how many sets of the numbers add up to sum
+	private static int sums(List<int> nums, int sum)
+	{
+		int[] ways = new int[sum + 1];
+		ways[0] = 1;
+		foreach (int n in nums)
+		{
+			for (int s = sum; s >= n; s--)
+			{
+				ways[s] += ways[s - n];
+			}
+		}
+		return ways[sum];
 	}
 
 	//开心眼镜: type 0 asks if the girl smiles (picture index1), 1 if the boy wears glasses (index2);

@@ -158,5 +158,6 @@ public class TrafficLight : MonoBehaviour {
                 break;
         }
         canStep = true;
+        startTime = System.DateTime.Now.Ticks;
     }
 }

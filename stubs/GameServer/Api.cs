@@ -118,8 +118,8 @@ namespace GameServer {
 				if (openid == "") throw new Fail(3001);
 				if (!oauth.TryGetValue(platform + ":" + openid, out var g)) {
 					var nu = NewUser(platform + "_" + openid, null);
-					// No nickname (the client takes the platform's) and the platform's avatar, at the sign-in stand-in's address.
-					nu.Info.Remove("nickname");
+					// An empty nickname (the client takes the platform's) and the platform's avatar, at the sign-in stand-in's address.
+					nu.Info["nickname"] = "";
 					nu.Info["headimguri"] = "http://static.example/avatar/" + (platform == "wechat" ? "WeChatTimeline" : platform == "qq" ? "QZone" : "SinaWeibo") + ".png";
 					oauth[platform + ":" + openid] = g = nu.Guid;
 				}

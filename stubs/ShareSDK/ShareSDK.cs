@@ -1,5 +1,6 @@
 // Stand-in for the ShareSDK for Unity core (cn.sharesdk.unity3d.ShareSDK, its enums and result delegates):
-// sign-in and share answer on the engine stand-in's frame loop with data made from the platform.
+// sign-in and share answer on the engine stand-in's frame loop with data made from the platform; getUserInfo
+// answers the credential first and the profile after the login that it starts.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -35,8 +36,16 @@ namespace cn.sharesdk.unity3d
 		public static void getUserInfo(PlatformType platform, GetUserInfoResultEvent userCallback, GetCredentialResultEvent credentialCallback)
 		{
 			Answer(platform, "getUserInfo", (s, e) => {
-				userCallback(s, platform, s == ResponseState.Success ? UserOf(platform) : null, e);
 				if (credentialCallback != null) credentialCallback(s, platform, s == ResponseState.Success ? CredentialOf(platform) : null, e);
+				// The profile once the login that the credential starts, and the requests that its answer sends, have
+				// been answered, as a phone fetches it after the token: on the second frame in a row with none pending.
+				int quiet = 0;
+				PlayerLoop.AddTicker(() => {
+					quiet = PlayerLoop.PendingRequests == 0 ? quiet + 1 : 0;
+					if (quiet < 2) return true;
+					userCallback(s, platform, s == ResponseState.Success ? UserOf(platform) : null, e);
+					return false;
+				});
 			});
 		}
 

@@ -37,6 +37,12 @@ namespace UnityEngine {
 		}
 
 		void Send(HttpRequestMessage req) {
+			// An empty or relative address fails as the engine's does: an error and no request.
+			if (req.RequestUri == null || !req.RequestUri.IsAbsoluteUri) {
+				failure = "<url> malformed";
+				done = true;
+				return;
+			}
 			if (req.RequestUri.IsFile) {
 				try { body = System.IO.File.ReadAllBytes(req.RequestUri.LocalPath); } catch (Exception e) { failure = e.Message; }
 				done = true;
@@ -54,8 +60,8 @@ namespace UnityEngine {
 				} catch (Exception e) {
 					failure = e.InnerException != null ? e.InnerException.Message : e.Message;
 				} finally {
-					if (generation == PlayerLoop.generation) Interlocked.Decrement(ref PlayerLoop.pendingRequests);
 					done = true;
+					if (generation == PlayerLoop.generation) Interlocked.Decrement(ref PlayerLoop.pendingRequests);
 				}
 			});
 		}

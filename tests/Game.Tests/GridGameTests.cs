@@ -164,6 +164,11 @@ public class GridGameTests : TrainingTest {
 		ClickAddition game = Play<ClickAddition>("1025", () => GridGame<ClickAddition>().gameObject);
 		List<JsonData> shown = Field<List<JsonData>>(game, "questionData");
 		Assert.Equal(game.targetText.text, shown.Where(d => (bool)d["answer"]).Sum(d => (int)d["num"]).ToString());
+		// On every board no other set of the numbers adds up to the target.
+		foreach (GridManagerNew.Question q in Field<List<GridManagerNew.Question>>(game, "questions")) {
+			List<int> nums = Enumerable.Range(0, q.data3["data"].Count).Select(i => (int)q.data3["data"][i]["num"]).ToList();
+			Assert.Single(Enumerable.Range(1, (1 << nums.Count) - 1), m => nums.Where((n, i) => (m >> i & 1) == 1).Sum() == (int)q.data3["target"]);
+		}
 		GameObject right = Squares(game)[(int)shown.First(d => (bool)d["answer"])["pos"] - 1];
 		GameObject wrong = Squares(game)[(int)shown.First(d => !(bool)d["answer"])["pos"] - 1];
 		Tap(right);
@@ -220,6 +225,8 @@ public class GridGameTests : TrainingTest {
 		PlayerLoop.RunFrames(2);
 		Assert.Equal(1, Field<int>(game, "questionIndex"));
 		Scored(1, 1, 20);
+		// Each answer's time runs from its light coming on.
+		Assert.InRange(Host.Get<int>(UnityEngine.Object.FindObjectOfType<TrainResultController>(), "resptime"), 0, 20000);
 	}
 
 	[Fact]

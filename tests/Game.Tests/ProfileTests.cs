@@ -62,6 +62,7 @@ public class ProfileTests : SceneTest {
 	public void ThirdPartyLoginSignsInWithThePlatformsAccount() {
 		Launch();
 		OtherLoginList list = Built(() => OtherLogins(Page("LoginPage").transform));
+		RefreshPersonalInfo info = Built(() => Info(Page("HomePage").transform));
 		Assert.Equal(new[] { "新浪微博", "微信", "QQ" }, list.labels.Select(l => l.text));
 		ShareSDK.NextState = ResponseState.Cancel;
 		list.Click(1);
@@ -69,6 +70,8 @@ public class ProfileTests : SceneTest {
 		Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<PW_Hodeon>() == null));
 		Assert.False(lm.LoginState);
 		Assert.Empty(Api.Received("oauthwechat"));
+		string log = "";
+		PlayerLoop.OnLog += line => log += line + "\n";
 		foreach (var (at, api, platform, token) in new[] { (1, "oauthwechat", "WeChatTimeline", "refresh-"), (0, "oauthweibo", "SinaWeibo", "token-"), (2, "oauthqq", "QZone", "token-") }) {
 			if (lm.LoginState) {
 				lm.Logout();
@@ -78,11 +81,14 @@ public class ProfileTests : SceneTest {
 			Assert.True(PlayerLoop.RunUntil(() => lm.LoginState && sm.curscenename == "HomePage"));
 			Assert.Equal("openid-" + platform, Api.Received(api).Last()["openid"]);
 			Assert.Equal(token + platform, Api.Received(api).Last()["token"]);
+			// The new account takes the platform's nickname and avatar, on the server and then on the home card.
+			Assert.True(PlayerLoop.RunUntil(() => Api.Received("updateuserinfo").Any(f => f["headimguri"] == PlayerPrefs.GetString("PortraitUrl") && f["nickname"] == "nick-" + platform)));
 			Assert.EndsWith("/" + platform + ".png", PlayerPrefs.GetString("PortraitUrl"));
-			Assert.True(PlayerLoop.RunUntil(() => Api.Received("updateuserinfo").Any(f => f["headimguri"] == PlayerPrefs.GetString("PortraitUrl"))));
+			sm.ToHomePage();
+			Assert.True(PlayerLoop.RunUntil(() => info.nickname.text == "nick-" + platform));
+			Assert.Empty(PlayerLoop.Exceptions);
+			Assert.DoesNotContain("错误信息", log);
 		}
-		// Each new account uploads the platform's avatar; the first also takes the platform's nickname.
-		Assert.Equal("nick-WeChatTimeline", Api.Received("updateuserinfo")[0]["nickname"]);
 		// The next start signs in by itself with the platform's saved credential.
 		string guid = lm.user.guid;
 		Restart();

@@ -175,6 +175,11 @@ public class SocialTests : SceneTest {
 		Assert.True(PlayerLoop.RunUntil(() => Api.Received("requestfriend").Count == 2 && Api.Pushes.ContainsKey(bob)));
 		Assert.Equal(bob, Api.Received("requestfriend")[1]["friend_guid"]);
 		Assert.Single(Api.Pushes[bob]);
+		string log = "";
+		PlayerLoop.OnLog += line => log += line + "\n";
+		PlayerLoop.Run(2.5f);	// the message popup closes, answering under the request's keyword
+		Assert.False(add.add.interactable);
+		Assert.DoesNotContain("错误信息", log);
 
 		SwitchTo("bob@example.com", false);
 		Settle();
