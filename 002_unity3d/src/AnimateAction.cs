@@ -83,7 +83,7 @@ public class Action_Rotate : AnimateAction
     public IEnumerator DoAnimation(RectTransform tr, float t)
     {
         Vector3 target = rotateangle;
-        Vector3 end = tr.eulerAngles + rotateangle;
+        Vector3 end = tr.localEulerAngles + rotateangle;
         if (t.Equals(0))
         {
             tr.localEulerAngles += target;
