@@ -117,7 +117,7 @@ public class CatchButterfly : MonoBehaviour
             // If any butterfly was missed, all gather into a circle to show them before the
             // refresh.
             bool flag = finishCheck();
-            if (flag == false)
+            if (flag == true)
             {
                 rotateAroundCentre();
             }
