@@ -52,10 +52,13 @@ public class ChallengerListClick : MonoBehaviour {
         targetid = challengerdata["selfguid"].ToString();
         // Both names are cut to 12 characters to fit the labels.
         selfnickname.text = Global.CutString(LoginManager.GetInstance().user.nickname, 12);
-        peernickname.text = Global.CutString(challengerdata["info"]["nickname"].ToString(), 12);
+        bool hasinfo = challengerdata.Keys.Contains("info");
+        peernickname.text = hasinfo ? Global.CutString(challengerdata["info"]["nickname"].ToString(), 12) : string.Empty;
         selfscore.text = challengerdata["peerscore"].ToString();
         peerscore.text = challengerdata["selfscore"].ToString();
         selfpic.SetPicture(LoginManager.GetInstance().user.headimguri);
-        peerpic.SetPicture(challengerdata["info"]["headimguri"].ToString());
+        if (hasinfo) {
+            peerpic.SetPicture(challengerdata["info"]["headimguri"].ToString());
+        }
     }
 }

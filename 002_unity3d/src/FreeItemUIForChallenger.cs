@@ -31,7 +31,8 @@ public class FreeItemUIForChallenger : FreeItemUI
 			StopAllCoroutines();
 			// The same URL is reloaded straight away. A new URL shows a placeholder and loads once
 			// scrolling slows.
-			if(headimg == data["info"]["headimguri"].ToString())
+			bool hasinfo = data.Keys.Contains("info");
+			if(hasinfo && headimg == data["info"]["headimguri"].ToString())
 			{
 				IPortrait.SetPicture(data["info"]["headimguri"].ToString());
 			}
@@ -39,12 +40,12 @@ public class FreeItemUIForChallenger : FreeItemUI
 			{
 				IPortrait.GetComponent<Image>().sprite = Global.LoadSprite("Textures/iconheadimgloading");
 				
-				headimg = data["info"]["headimguri"].ToString();
-				needrefresh = true;
+				headimg = hasinfo ? data["info"]["headimguri"].ToString() : string.Empty;
+				needrefresh = hasinfo;
 				StartCoroutine(SetHeadImage());
 			}
 
-			string nickname = data["info"]["nickname"].ToString();
+			string nickname = hasinfo ? data["info"]["nickname"].ToString() : string.Empty;
 			TNickName.text = Global.CutString(nickname, 15);
 			TPKTime.text = Global.TimeDiff((long)data["createAt"]);
 
