@@ -329,6 +329,7 @@ public class ChatMessageList : MonoBehaviour {
 			templist[i].AddOffset(mytimeheight);
 			templist[i].SetPos();
 		}
+		slideoffset = 0;
 		
 		
 		MessagePrefabUIs.AddRange(templist.ToArray());
@@ -392,6 +393,7 @@ public class ChatMessageList : MonoBehaviour {
 			}
 			
 			Sliding (axis);
+			sliding = true;
 		}
 		else{
 
@@ -433,7 +435,6 @@ public class ChatMessageList : MonoBehaviour {
 		}
 
 		slideoffset -= value;
-		sliding = true;
 	}
 	public void DoLoadForeMessage(){
 		if (loadForeMessage != null)
