@@ -11,7 +11,7 @@ public class CleanMemory : MonoBehaviour {
         BroadcastManager.GetInstance().register(this.name, "CleanMemory", Clean);
     }
 
-    void OnDestriy()
+    void OnDestroy()
     {
         BroadcastManager.GetInstance().unregister(this.name, "CleanMemory");
     }
