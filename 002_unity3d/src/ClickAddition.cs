@@ -36,8 +36,8 @@ public class ClickAddition : MonoBehaviour
         cq = this.GetComponent<CreateQuestions>();
         targetText.fontSize = (int)Global.dp2px(60);
 
-        // Questions are generated once, with difficulty 0 and 50 questions; nothing bounds
-        // questionIndex against this count.
+        // Questions are generated once, with difficulty 0 and 50 questions; questionIndex
+        // wraps back to the first question after the last one.
         questions = cq.randomQuestionsForClickAddition(0, 50);
     }
 
@@ -131,7 +131,7 @@ public class ClickAddition : MonoBehaviour
         // The container is hidden for 0.1 s so the new target appears as a fresh change.
         targetContanier.gameObject.SetActive(false);
 
-        questionIndex++;
+        questionIndex = (questionIndex + 1) % questions.Count;
         InitData();
 
         yield return new WaitForSeconds(0.1f);
