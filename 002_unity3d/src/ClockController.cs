@@ -24,9 +24,9 @@ public class ClockController : MonoBehaviour
 
     private List<Clock> clocks = new List<Clock>();
     /// <summary>
-    /// Grid spacing is 20% of screen width, read when the object is created.
+    /// Grid spacing is 20% of screen width, read in Awake.
     /// </summary>
-    private readonly float posDelta = UnityEngine.Screen.width * 0.2f;
+    private float posDelta;
     private float ROTATESPEED = 5f;
 
     public delegate void Click();
@@ -34,6 +34,7 @@ public class ClockController : MonoBehaviour
 
     void Awake()
     {
+        posDelta = UnityEngine.Screen.width * 0.2f;
         rec = GetComponent<RectTransform>();
         trigger = GetComponent<EventTrigger>();
         colli = GetComponent<BoxCollider2D>();
