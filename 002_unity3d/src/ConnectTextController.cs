@@ -40,6 +40,7 @@ public class ConnectTextController : MonoBehaviour
         // A null payload is ignored. Each non-null showConnect starts one more blinking coroutine.
         if (data != null)
         {
+            gameObject.SetActive(true);
             StartCoroutine(changeText());
         }
     }
