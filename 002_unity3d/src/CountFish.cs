@@ -27,6 +27,7 @@ public class CountFish : MonoBehaviour {
 	private Animation animFish;			//目标鱼的动画组件
 	private Transform trans;
 	private FishController cc;
+	private FishController departingFish;	//正在离开屏幕的鱼
     private List<FishController> ccList = new List<FishController>();
 	private List<FishController> targetList = new List<FishController> ();
     private List<bool> enterScreenCanClick = new List<bool>();
@@ -241,7 +242,8 @@ public class CountFish : MonoBehaviour {
                 ccList[i].setColor(colorl[i]);
                 ccList[i].FishImage = sprites[typel[i]];
                 ccList[i].OnEnterScreen += new FishController.beforeDestroy(EnterScreen);
-				ccList[i].OnBeforeDestroy += new FishController.beforeDestroy(DestroyCount);
+				FishController fish = cc;
+				ccList[i].OnBeforeDestroy += new FishController.beforeDestroy((t, c, k) => { departingFish = fish; DestroyCount(t, c, k); });
                 // Targets are queued in spawn order. OnClick always credits the oldest one.
                 if ((typel[i] == targetType) && (colorl[i] == targetColor))
                 {
@@ -346,22 +348,23 @@ public class CountFish : MonoBehaviour {
             // the time from entering the screen until destruction.
             if (!click)
             {
-                if (startTimeList.Count > 0)
+                int index = Mathf.Max(targetList.IndexOf(departingFish), 0);
+                if (startTimeList.Count > index)
                 {
-                    responseTime = (int)((System.DateTime.Now.Ticks - startTimeList[0]) / 10000);
-                    startTimeList.RemoveAt(0);
+                    responseTime = (int)((System.DateTime.Now.Ticks - startTimeList[index]) / 10000);
+                    startTimeList.RemoveAt(index);
                     result["correct"] = false;
                     result["resptime"] = responseTime;
                     result["timestamp"] = Global.ComTime();
                     BroadcastManager.GetInstance().BroadCast("sendScoreData", result);
                 }      
-				if(targetList.Count > 0)
+				if(targetList.Count > index)
 				{
-					targetList.RemoveAt(0);
+					targetList.RemoveAt(index);
 				}
-                if (enterScreenCanClick.Count > 0)
+                if (enterScreenCanClick.Count > index)
                 {
-                    enterScreenCanClick.RemoveAt(0);
+                    enterScreenCanClick.RemoveAt(index);
                 }
                 createAdd1(new Vector2(-(rec.rect.width - Global.dp2px(60)) / 2 + Global.dp2px(20), -(rec.rect.height - Global.dp2px(60)) / 2 + Global.dp2px(20)), "SOS", 16);
 			}
