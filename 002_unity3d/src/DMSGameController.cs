@@ -307,7 +307,7 @@ public class DMSGameController : AssessmentTest
         score = 150 * correctrate;
 
         //顺利完成的平均时间
-        averagetime = correcttime * 1.0f / 1000 / correctnumber;
+        averagetime = correctnumber > 0 ? correcttime * 1.0f / 1000 / correctnumber : 0;
 
         //创建请求数据
         JsonData payloaddata = new JsonData();
