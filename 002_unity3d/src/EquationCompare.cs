@@ -96,9 +96,8 @@ public class EquationCompare : MonoBehaviour
 			i++;
 		}
 		yield return null;
-		// No end-of-list check here, so tapping past the 100th question indexes past the end of
-		// questions.
-		questionIndex++;
+		// After the last question the index wraps back to the first one.
+		questionIndex = (questionIndex + 1) % questions.Count;
 		InitData ();
 		showQuestions ();
 	}
