@@ -114,7 +114,7 @@ public class FlipCard : MonoBehaviour
     IEnumerator ReturnPosition(int pos, int index)
     {
         RectTransform rec = gm.prefabsList[pos].GetComponent<RectTransform>();
-        if (canClick[pos])
+        if (canClick[pos] && !(isInFront[pos] && clickCount % 2 == 0))
         {
             clickCount++;
             // A local copy of the count is kept because clickCount can change while this coroutine
