@@ -57,7 +57,7 @@ public class FlyObject : MonoBehaviour {
 		Vector3 raPos = new Vector3 (targetPos.x, targetPos.y, 0);
 		Vector3 deltaPos = raPos - initPos;
 		// Atan2 returns radians while eulerAngles and LerpAngle use degrees.
-		float vAngle = Mathf.Atan2 (deltaPos.normalized.y, deltaPos.normalized.x);
+		float vAngle = Mathf.Atan2 (deltaPos.normalized.y, deltaPos.normalized.x) * Mathf.Rad2Deg;
 		vAngle = Mathf.LerpAngle (rec.eulerAngles.z, vAngle, Time.deltaTime * angleSpeed);
 		rec.eulerAngles = new Vector3 (0, 0, vAngle);
 		print (vAngle);
