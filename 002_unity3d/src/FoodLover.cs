@@ -108,7 +108,13 @@ public class FoodLover : MonoBehaviour
         for (int i = 0; i < 3; i++)
         {
             // Reads the next triple; questionIndex starts at 1 to skip the opening food and goes
-            // up by 3, so after 100 rounds it runs past the list.
+            // up by 3; after 100 rounds a new list is made and reading starts again at 1.
+            if (i == 0 && questionIndex + 3 > questions.Count)
+            {
+                questions.Clear();
+                createQuestions(10);
+                questionIndex = 1;
+            }
             indexes.Add(questions[questionIndex + i]);
             // Keyed by food index: the three foods of a triple are always different, so Add never
             // meets a duplicate.
