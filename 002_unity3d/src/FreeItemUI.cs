@@ -266,7 +266,7 @@ public class FreeItemUI : MonoBehaviour
 		float hight = Global.dp2px(20);
 		if(ishorizontal)
 		{
-			slidetran.anchoredPosition = new Vector2(slidetran.anchoredPosition.x, Mathf.Clamp(tran.anchoredPosition.y + hight, -(hight), slidetran.rect.width * 1));
+			slidetran.anchoredPosition = new Vector2(slidetran.anchoredPosition.x, Mathf.Clamp(slidetran.anchoredPosition.y, -(hight), slidetran.rect.width * 1));
 		}
 		else
 		{
@@ -281,10 +281,10 @@ public class FreeItemUI : MonoBehaviour
 
 	public void BackToOriginalPosImmediately()
 	{
-		// The coroutine runs one step before it yields. When the row is more than 10 units out it
-		// sets recovering, which stays true after StopAllCoroutines, so later recover animations
-		// exit at once.
-		StartCoroutine(RecoverAnimation(0));
+		// Stops any running recover animation and clears its flag, so later recover animations
+		// can still start.
+		StopAllCoroutines();
+		recovering = false;
 		if(ishorizontal)
 		{
 			slidetran.anchoredPosition = new Vector2(slidetran.anchoredPosition.x, 0);
@@ -294,5 +294,6 @@ public class FreeItemUI : MonoBehaviour
 			slidetran.anchoredPosition = new Vector2(0, slidetran.anchoredPosition.y);
 		}
 		dealing = false;
+		group.CanOperate = true;
 	}
 }
