@@ -67,15 +67,16 @@ public class FriendPKClick : MonoBehaviour {
         string leveldata = PlayerPrefs.GetString("LevelData");
         if (!string.IsNullOrEmpty(leveldata)) {
             // The maxima come from the next level's bar, so the chart shows progress toward the
-            // next grade; the top level has no next entry and throws.
+            // next grade; the top level has no next entry and uses its own bar.
             int level = Mathf.Max((int)frienddata["level"] - 1, 0);
             JsonData map = LitJson.JsonMapper.ToObject(leveldata);
-            fmaxvalin[0] = Global.convert(map["levels"][level + 1]["bar"]["speed"], 200);
-            fmaxvalin[1] = Global.convert(map["levels"][level + 1]["bar"]["focus"], 200);
-            fmaxvalin[2] = Global.convert(map["levels"][level + 1]["bar"]["flexi"], 200);
-            fmaxvalin[3] = Global.convert(map["levels"][level + 1]["bar"]["psolving"], 200);
-            fmaxvalin[4] = Global.convert(map["levels"][level + 1]["bar"]["calc"], 200);
-            fmaxvalin[5] = Global.convert(map["levels"][level + 1]["bar"]["memory"], 200);
+            int next = Mathf.Min(level + 1, map["levels"].Count - 1);
+            fmaxvalin[0] = Global.convert(map["levels"][next]["bar"]["speed"], 200);
+            fmaxvalin[1] = Global.convert(map["levels"][next]["bar"]["focus"], 200);
+            fmaxvalin[2] = Global.convert(map["levels"][next]["bar"]["flexi"], 200);
+            fmaxvalin[3] = Global.convert(map["levels"][next]["bar"]["psolving"], 200);
+            fmaxvalin[4] = Global.convert(map["levels"][next]["bar"]["calc"], 200);
+            fmaxvalin[5] = Global.convert(map["levels"][next]["bar"]["memory"], 200);
             grade.text = map["levels"][level]["name"].ToString();
         } else {
             for (int i = 0; i < fmaxvalin.Length; i++) {

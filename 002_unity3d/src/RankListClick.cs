@@ -72,12 +72,13 @@ public class RankListClick : MonoBehaviour {
 		string leveldata = PlayerPrefs.GetString("LevelData");
 		if(!string.IsNullOrEmpty(leveldata)){
 			JsonData info = JsonMapper.ToObject(leveldata);
-			maxvals[0] = Global.convert(info["levels"][level+1]["bar"]["speed"], 200);
-			maxvals[1] = Global.convert(info["levels"][level+1]["bar"]["focus"], 200);
-			maxvals[2] = Global.convert(info["levels"][level+1]["bar"]["flexi"], 200);
-			maxvals[3] = Global.convert(info["levels"][level+1]["bar"]["psolving"], 200);
-			maxvals[4] = Global.convert(info["levels"][level+1]["bar"]["calc"], 200);
-			maxvals[5] = Global.convert(info["levels"][level+1]["bar"]["memory"], 200);
+			int next = Mathf.Min(level + 1, info["levels"].Count - 1);
+			maxvals[0] = Global.convert(info["levels"][next]["bar"]["speed"], 200);
+			maxvals[1] = Global.convert(info["levels"][next]["bar"]["focus"], 200);
+			maxvals[2] = Global.convert(info["levels"][next]["bar"]["flexi"], 200);
+			maxvals[3] = Global.convert(info["levels"][next]["bar"]["psolving"], 200);
+			maxvals[4] = Global.convert(info["levels"][next]["bar"]["calc"], 200);
+			maxvals[5] = Global.convert(info["levels"][next]["bar"]["memory"], 200);
 		}else{
 			// With no level table, every axis uses one shared maximum: the highest skill rounded
 			// down to a multiple of 200, but at least 260. For example 530 gives 400, and 150

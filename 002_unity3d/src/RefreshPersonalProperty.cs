@@ -42,14 +42,15 @@ public class RefreshPersonalProperty : MonoBehaviour
 		if (!string.IsNullOrEmpty (levelstring)) {
 			int usrlevel = (int)data ["level"];
 			JsonData ld = JsonMapper.ToObject (levelstring);
-			// Targets come from the next level's bar entry in the stored LevelData, so levels must
-			// hold an entry at usrlevel + 1.
-			targetvalue [0] = Global.convert (ld["levels"][usrlevel + 1] ["bar"] ["speed"], 200);	
-			targetvalue [1] = Global.convert (ld["levels"][usrlevel + 1] ["bar"] ["focus"], 200);	
-			targetvalue [2] = Global.convert (ld["levels"][usrlevel + 1] ["bar"] ["flexi"], 200);	
-			targetvalue [3] = Global.convert (ld["levels"][usrlevel + 1] ["bar"] ["psolving"], 200);	
-			targetvalue [4] = Global.convert (ld["levels"][usrlevel + 1] ["bar"] ["calc"], 200);	
-			targetvalue [5] = Global.convert (ld["levels"][usrlevel + 1] ["bar"] ["memory"], 200);	
+			int next = Mathf.Min (usrlevel + 1, ld["levels"].Count - 1);
+			// Targets come from the next level's bar entry in the stored LevelData; the top level
+			// has no next entry and uses its own.
+			targetvalue [0] = Global.convert (ld["levels"][next] ["bar"] ["speed"], 200);	
+			targetvalue [1] = Global.convert (ld["levels"][next] ["bar"] ["focus"], 200);	
+			targetvalue [2] = Global.convert (ld["levels"][next] ["bar"] ["flexi"], 200);	
+			targetvalue [3] = Global.convert (ld["levels"][next] ["bar"] ["psolving"], 200);	
+			targetvalue [4] = Global.convert (ld["levels"][next] ["bar"] ["calc"], 200);	
+			targetvalue [5] = Global.convert (ld["levels"][next] ["bar"] ["memory"], 200);	
 		} else {
 			for (int i = 0; i < value.Length; i++) {
 				if (max < value [i]) {
