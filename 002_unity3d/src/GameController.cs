@@ -403,7 +403,7 @@ public class GameController : MonoBehaviour
 			if (data != null) {
 				result = data;
 				// diffv defaults to 1 when the server omits it.
-				diffv = Global.convert (data ["diffv"] ?? 1d, 1f);
+				diffv = Global.convert (data.Keys.Contains ("diffv") ? data ["diffv"] : (JsonData)1d, 1f);
 				gameID = data ["gmid"].ToString ();
 				gameName = Global.getGameName (gameID);
 				type = getsomething (nowRound, gameID, "type");
@@ -423,6 +423,11 @@ public class GameController : MonoBehaviour
 			BroadcastManager.GetInstance ().BroadCast ("onFaceData", data);
 			if (data.Keys.Contains ("type")) {
 				if (data ["type"].ToString () == "peerscore") {
+					// Only answers for the round currently counted are added to the accumulator.
+					int r = (int)data ["round"];
+					if (r != nowRound) {
+						return;
+					}
 					if ((bool)data ["correct"]) {
 						// The opponent's score is recomputed on this side from each answer, using
 						// this side's rules and diffv, in the same way as getScoreData.
@@ -430,10 +435,8 @@ public class GameController : MonoBehaviour
 					} else {
 						remotescore = ((remotescore += (int)rules ["wrong"] * diffv) > 0) ? remotescore : 0;
 					}
-					// The stored round comes from the message, not from nowRound. A score that
-					// arrives late is still filed under the round it belongs to, and it is only
-					// shown live while that round is being played.
-					int r = (int)data ["round"];
+					// The stored round comes from the message, and it is only shown live while
+					// that round is being played.
 					remoteScore = Mathf.FloorToInt (remotescore);
 					storeRemoteScore (r);
 					if (isGame && r == nowRound) {
