@@ -74,6 +74,7 @@ public class GameGuideAnimation : MonoBehaviour
     }
     void PlayAnimation(JsonData data)
     {
+        StopAllCoroutines();
         Prepare();
         Play();
     }
@@ -205,8 +206,8 @@ public class GameGuideAnimation : MonoBehaviour
                 yield return null;
             }
         }
-        End();
         yield return null;
+        End();
 
     }
 
@@ -219,7 +220,7 @@ public class GameGuideAnimation : MonoBehaviour
     {
         print(Time.time);
         // With autoloop set, each pass starts a new coroutine from the one that is finishing, so
-        // the tutorial repeats with no gap.
+        // the tutorial repeats after a single frame.
         if (autoloop)
         {
             Prepare();
