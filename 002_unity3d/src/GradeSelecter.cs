@@ -188,7 +188,7 @@ public class GradeSelecter : MonoBehaviour
             else if (mtrans.anchoredPosition.x > space * 4)
             {
                 mtrans.anchoredPosition = mtrans.anchoredPosition + new Vector2(-space * 7, 0);
-                int tempindex = (gradeuis[i].Index - 7 + DataList.Count) % DataList.Count;
+                int tempindex = ((gradeuis[i].Index - 7) % DataList.Count + DataList.Count) % DataList.Count;
                 gradeuis[i].SetShow(DataList[tempindex], tempindex);
             }
             SetUISize(mtrans);
