@@ -91,13 +91,11 @@ public class GridManager : MonoBehaviour
         }
         else
         {
-            // Shrinking instantiates a full set of row * col more squares and keeps the old ones.
-            for (int i = 0; i < row * col; i++)
+            // Shrinking removes the squares past the new count and keeps the rest.
+            for (int i = prefabsList.Count - 1; i >= row * col; i--)
             {
-                GameObject o = Instantiate(prefab);
-                o.transform.SetParent(glg.transform, false);
-                prefabsList.Add(o);
-                prefabsList[i].GetComponent<SquareManager>().setIndex(i);
+                Destroy(prefabsList[i]);
+                prefabsList.RemoveAt(i);
             }
         }
 

@@ -58,6 +58,18 @@ public class GridGameTests : TrainingTest {
 	[Fact]
 	public void RotateMemoryMatrix3DWantsTheLitSquaresWhereTheFlipsTookThem() { Remembered<RotateMemoryMatrix>("1005"); }
 
+	// A smaller grid, as the games deal after a wrong answer, keeps only its own squares, indexed in order.
+	[Fact]
+	public void AGridMadeSmallerKeepsOnlyItsSquares() {
+		Launch();
+		GridManager gm = Grid(UI("Grid"));
+		gm.setGrid(4, 4);
+		gm.setGrid(3, 3);
+		PlayerLoop.RunFrames(1);
+		Assert.Equal(Enumerable.Range(0, 9), gm.prefabsList.Select(s => Field<int>(s.GetComponent<SquareManager>(), "position")));
+		Assert.Equal(9, gm.container.childCount);
+	}
+
 	[Fact]
 	public void ColorCountWantsASquareOfTheCommonestColour() {
 		Both(login => {
