@@ -99,6 +99,7 @@ public class InputGesture : MonoBehaviour
 	void OnPointerUp(BaseEventData data)
 	{
 		touchEndPosition = Input.GetTouch(0).position;
+		gt = GestureType.Unknown;
 		// Only releases whose screen y is at most this rect's height are classified.
 		if(touchEndPosition.y<=recttrans.rect.height)
 		{
