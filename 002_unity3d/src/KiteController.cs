@@ -13,6 +13,8 @@ public class KiteController : MonoBehaviour {
 
     private Animation anim;
 
+    private Coroutine moveRoutine;
+
     private float speed = 1.8f;
 
     private RectTransform rec;
@@ -46,9 +48,12 @@ public class KiteController : MonoBehaviour {
 
     public void swim(int dir)
     {
-        // This also cancels a colour swap from setInfo that is still running.
-        StopAllCoroutines();
-        StartCoroutine(moveKite(dir));
+        // Only the previous movement is stopped; a colour swap from setInfo keeps running.
+        if (moveRoutine != null)
+        {
+            StopCoroutine(moveRoutine);
+        }
+        moveRoutine = StartCoroutine(moveKite(dir));
     }
 
     public void setInfo(int colorIndex, int pointIndex)
