@@ -24,11 +24,13 @@ public class LoginButton : MonoBehaviour
         }
         BroadcastManager.GetInstance().register(name, keyword, SetShow);
         SetState();
-        // Only the name of each stored sprite is changed; the sprites assigned to the button stay
-        // the same.
-        mybutton.spriteState.disabledSprite.name = Global.LoadSprite("Textures/bgcirclerect").name;
-        mybutton.spriteState.pressedSprite.name = Global.LoadSprite("Textures/bgcircleframer").name;
-        mybutton.spriteState.highlightedSprite.name = Global.LoadSprite("Textures/bgcircleframer").name;
+        // The button's disabled, pressed and highlighted sprites are replaced with the loaded
+        // sprites.
+        SpriteState state = mybutton.spriteState;
+        state.disabledSprite = Global.LoadSprite("Textures/bgcirclerect");
+        state.pressedSprite = Global.LoadSprite("Textures/bgcircleframer");
+        state.highlightedSprite = Global.LoadSprite("Textures/bgcircleframer");
+        mybutton.spriteState = state;
     }
 
     void OnDestroy()
