@@ -1740,7 +1740,7 @@ public class LoginManager : MonoBehaviour {
             string gj = PlayerPrefs.GetString("LevelData");
 
             JsonData js1 = JsonMapper.ToObject(gj);
-            for (i = 0; i < js["Grade"].Count; i++)
+            for (i = 0; i < js1["levels"].Count; i++)
             {
                 gradelist.Add(js1["levels"][i]["name"].ToString());
             }
@@ -1748,7 +1748,7 @@ public class LoginManager : MonoBehaviour {
         else
         {
             PlayerPrefs.SetString("LevelData", js["Grade"].ToJson());
-            for (i = 0; i < js["Grade"].Count; i++)
+            for (i = 0; i < js["Grade"]["levels"].Count; i++)
             {
                 gradelist.Add(js["Grade"]["levels"][i]["name"].ToString());
             }

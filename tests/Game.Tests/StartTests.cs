@@ -11,7 +11,7 @@ public class StartTests : SceneTest {
 		Assert.NotEmpty(lm.professionlist);
 		Assert.NotEmpty(lm.educationlist);
 		Assert.NotEmpty(lm.agelist);
-		Assert.NotEmpty(lm.gradelist);
+		Assert.Equal(JsonMapper.ToObject(PlayerPrefs.GetString("LevelData"))["levels"].Count, lm.gradelist.Count);
 		JsonData user = JsonMapper.ToObject(PlayerPrefs.GetString("DefaultUserData"));
 		Assert.Contains((string)user["info"]["nickname"], lm.nicknamelist);
 		Assert.Contains((string)user["info"]["headimguri"], lm.headimglist);
