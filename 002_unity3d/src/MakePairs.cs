@@ -118,7 +118,7 @@ public class MakePairs : MonoBehaviour
     private IEnumerator ReturnPosition(int pos, int index)
     {
         RectTransform rec = gm.prefabsList[pos].GetComponent<RectTransform>();
-        if (canClick[pos])
+        if (canClick[pos] && !(isInFront[pos] && clickCount % 2 == 0))
         {
             clickCount++;
             // The count is copied here because clickCount can change again while the flip
