@@ -48,9 +48,9 @@ public class MessageInfoController : MonoBehaviour{
 			return;
 		}
 		getting = true;
-		// msglimit / 10 is integer division, so a limit of 15 requests 10 rows and a limit below
-		// 10 requests 0.
-		int msgcount = Mathf.CeilToInt (msglimit / 10) * 10; 
+		// msglimit is rounded up to a multiple of ten, so a limit of 15 requests 20 rows and a limit
+		// from 1 to 9 requests 10.
+		int msgcount = Mathf.CeilToInt (msglimit / 10f) * 10; 
 		LoginManager.GetInstance().GetMessageData(msgoffset, msgcount);
 		
 		timeout = false;
