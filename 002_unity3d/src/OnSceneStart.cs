@@ -90,13 +90,15 @@ public class OnSceneStart : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// If any ReadXML exists, the refresh waits for this object's XML load event instead of running
+	/// If this object has a ReadXML, the refresh waits for its XML load event instead of running
 	/// in Start.
 	/// </summary>
 	void Awake(){
 		if (FindObjectOfType<ReadXML> () != null) {
 			readxml = GetComponent<ReadXML> ();
-			readxml.onxmlinited += SetShow;
+			if (readxml != null) {
+				readxml.onxmlinited += SetShow;
+			}
 		}
 	}
 
