@@ -760,7 +760,7 @@ public class PassVisualSearchController : AssessmentTest
                     {
                         for (int m = 0; m < boxeslist2.Count; m++)
                         {
-                            if (boxeslist2[m].GetComponentInChildren<Text>().text == aslist[op])
+                            if (boxeslist2[m].GetComponentInChildren<Text>(true).text == aslist[op])
                             {
                                 boxeslist2[m].GetComponent<Image>().sprite = bgpress;
                                 Release(boxeslist2[m].GetComponent<Image>());
