@@ -394,11 +394,13 @@ public class PortraitSelecter : MonoBehaviour {
         base.StopAllCoroutines();
 
         float value=0;
-        Vector2 deltavector = ((PointerEventData)data).position;
-        Vector2 normalized = deltavector;
+        PointerEventData pointerdata = (PointerEventData)data;
+        Vector2 deltavector;
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(trans, pointerdata.position, pointerdata.pressEventCamera, out deltavector);
+        Vector2 normalized = deltavector - trans.rect.min;
         if (horizontal)
         {
-            // Uses the raw screen position against the rect width, so a tap in the outer quarters
+            // Uses the tap position within the rect against the rect width, so a tap in the outer quarters
             // scrolls one item toward it and the centre does nothing.
             value = normalized.x/ trans.rect.width;
         }

@@ -193,6 +193,7 @@ namespace UnityEngine {
 		public Vector2 position => new Vector2(m_x, m_y);
 		public Vector2 size => new Vector2(m_width, m_height);
 		public Vector2 center => new Vector2(m_x + m_width / 2f, m_y + m_height / 2f);
+		public Vector2 min => new Vector2(m_x, m_y);
 		public float xMin => m_x;
 		public float yMin => m_y;
 		public float xMax => m_x + m_width;

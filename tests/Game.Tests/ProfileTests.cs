@@ -30,6 +30,12 @@ public class ProfileTests : SceneTest {
 
 	static PointerEventData At(float x, float y) { return new PointerEventData { position = new Vector2(x, y) }; }
 
+	// A tap on the screen point at x and y percent of the component's rect.
+	static PointerEventData On(Component c, float x, float y) {
+		Rect r = ((RectTransform)c.transform).rect;
+		return new PointerEventData { position = c.transform.TransformPoint(new Vector3(r.x + r.width * x / 100, r.y + r.height * y / 100)) };
+	}
+
 	// How many times the keyword has been broadcast since this call.
 	static Func<int> Heard(string keyword) {
 		int n = 0;
@@ -157,7 +163,7 @@ public class ProfileTests : SceneTest {
 		Assert.Equal(lm.user.nickname, p.nickname.inputfield.text);
 		// A tap on the right-hand portrait brings it to the middle; a tap above the middle of the wheel picks the entry before.
 		string avatar = lm.headimglist[(lm.headimglist.IndexOf(lm.user.headimguri) + 1) % lm.headimglist.Count];
-		p.portrait.ClickSelect(At(95, 50));
+		p.portrait.ClickSelect(On(p.portrait, 95, 50));
 		Assert.True(PlayerLoop.RunUntil(() => lm.user.headimguri == avatar));
 		foreach (var (field, choice) in new[] { (p.gender, "女"), (p.age, "100") }) {
 			field.Click();
