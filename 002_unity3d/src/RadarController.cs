@@ -275,8 +275,8 @@ public class RadarController : MonoBehaviour
         float cval = startValue;
 
         // Increments at a rate of (end − start)/time per second and clamps at the end value. The
-        // loop runs one more frame after reaching the end, because cval then still equals
-        // endValue. Example: 0 to 120 over 1 s at 60 fps adds 2 per frame.
+        // loop ends in the frame that writes the end value. Example: 0 to 120 over 1 s at 60 fps
+        // adds 2 per frame.
         while (cval <= endValue)
         {
             cval = cval + ((endValue - startValue) / time) * Time.deltaTime;
@@ -286,6 +286,10 @@ public class RadarController : MonoBehaviour
             }
             int val = (int)cval;
             target.text = val.ToString();
+            if (cval >= endValue)
+            {
+                yield break;
+            }
             yield return null;
         }
     }
