@@ -105,9 +105,11 @@ public class ResourceLoad : MonoBehaviour {
 					}
 					else
 					{
-						// A file on disk with no stamp is neither loaded nor downloaded here, so
-						// the callback is never invoked for this request.
+						// A file on disk with no stamp is downloaded again and stamped now.
 						Utils.print(LogLevel.DEBUG, "Key {0} not exist", imageName);
+						long nowtime1 = Global.ComTime();
+						expireData[imageName] = nowtime1;
+						DownloadFromNetwork(url, callback);
 					}
 				}
 				else
