@@ -57,7 +57,8 @@ public class RollingUIGroup :MonoBehaviour
 		StopAllCoroutines ();
 
         isbacking = true;
-		UIList.Clear();
+		if (UIList != list)
+			UIList.Clear();
         UIList = list;
         bCycle = iscycle;
 
@@ -69,11 +70,11 @@ public class RollingUIGroup :MonoBehaviour
                 // Adding UIList.Count before the modulo keeps the index non-negative; e.g. Count
                 // 12, index 0, i 0 gives (0-4+12)%12 = 8, which wraps to the list end.
                 rolluis[i].SetText(UIList[(i - 4 + UIList.Count + index) % UIList.Count], (i - 4 + UIList.Count + index) % UIList.Count);
-                // When not cycling, slots that would wrap to before the first entry are blanked so
-                // the wheel shows empty space above item 0.
-                if (!bCycle && ((i + index) % UIList.Count) < 4)
+                // When not cycling, slots that would wrap past either end of the list are blanked so
+                // the wheel shows empty space beyond the first and last items.
+                if (!bCycle && (i - 4 + index < 0 || i - 4 + index > UIList.Count - 1))
                 {
-                    rolluis[i].SetText(string.Empty, ((i - 4 + index) % UIList.Count));
+                    rolluis[i].SetText(string.Empty, i - 4 + index);
                 }
             }
         }
@@ -155,15 +156,16 @@ public class RollingUIGroup :MonoBehaviour
 			return;
 		float pos = 0;
 		Vector2 mousepos = (data as PointerEventData).position;
-		Vector2 curpos = mousepos;
+		Vector2 curpos;
+		RectTransformUtility.ScreenPointToLocalPointInRectangle(tran, mousepos, (data as PointerEventData).pressEventCamera, out curpos);
 
 		if (bHorizontalOperation) {
-			// The pointer position is divided by the rect size, so bands are fractions of the
+			// The pointer position within the rect is divided by the rect size, so bands are fractions of the
 			// size: above 0.59 turns one way by 1-3 steps and below 0.41 turns the other, and the
 			// middle band does nothing.
-			pos = curpos.x / tran.rect.width;
+			pos = (curpos.x - tran.rect.xMin) / tran.rect.width;
 		} else {
-			pos = curpos.y / tran.rect.height;
+			pos = (curpos.y - tran.rect.yMin) / tran.rect.height;
 		}
 
 		int targetoffset = selectedindex;

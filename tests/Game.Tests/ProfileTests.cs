@@ -28,8 +28,6 @@ public class ProfileTests : SceneTest {
 		return PlayerLoop.RegisterPrefab(path, () => UI(path, null, components));
 	}
 
-	static PointerEventData At(float x, float y) { return new PointerEventData { position = new Vector2(x, y) }; }
-
 	// A tap on the screen point at x and y percent of the component's rect.
 	static PointerEventData On(Component c, float x, float y) {
 		Rect r = ((RectTransform)c.transform).rect;
@@ -168,7 +166,7 @@ public class ProfileTests : SceneTest {
 		foreach (var (field, choice) in new[] { (p.gender, "女"), (p.age, "100") }) {
 			field.Click();
 			PlayerLoop.RunFrames(1);
-			p.wheel.group2.ClickSelect(At(50, 70));
+			p.wheel.group2.ClickSelect(On(p.wheel.group2, 50, 70));
 			Assert.True(PlayerLoop.RunUntil(() => field.mytext.text == choice));
 		}
 		lm.WriteNickname("思考者");
