@@ -44,7 +44,7 @@ public class RollingUIManager : MonoBehaviour
 	{
         if (horizontal) {
 			// Positions trans using 41/18 of the parent size.
-			trans.offsetMin = new Vector2 (parenttrans.rect.width / 18f * 41, 0);
+			trans.offsetMin = new Vector2 (-parenttrans.rect.width / 18f * 41, 0);
 			trans.offsetMax = new Vector2 (parenttrans.rect.width / 18f * 41, 0);
 		} 
 		else {
