@@ -108,7 +108,8 @@ public class RotateMemoryMatrix : MonoBehaviour
             // turn; otherwise axis is an array with one entry per turn.
             if (axis=="\"z\"")
             {
-                axes.Add("z");
+                for (int i = 0; i < times; i++)
+                    axes.Add("z");
             }
             else
             {
@@ -117,8 +118,8 @@ public class RotateMemoryMatrix : MonoBehaviour
                 ROTATESPEED = (int)resultData["questions"][questionIndex]["rotatetime"]/1000f;
                 for (int i = 0; i < times; i++)
                 {
-                    // Inside the else branch this loop is the only one that adds to axes, so with
-                    // the single "z" form axes holds one entry.
+                    // Inside the else branch this loop is the only one that adds to axes; the
+                    // single "z" form adds one "z" entry per turn above.
                     axes.Add(resultData["questions"][questionIndex]["axis"][i].ToString());
                 }
             }
@@ -177,8 +178,7 @@ public class RotateMemoryMatrix : MonoBehaviour
             gm.prefabsList[i].GetComponent<SquareManager>().setBackgroundColor(217, 217, 217, 255);
         }
         string axisaa = string.Empty;
-        // With the single "z" form axes has one entry but rotateParameter has times entries, so
-        // axes[i] is indexed past that entry when times exceeds 1.
+        // In both axis forms axes holds one entry per turn, matching rotateParameter.
         for (int i = 0; i < rotateParameter.Count; i++)
         {
             axisaa = axes[i];
