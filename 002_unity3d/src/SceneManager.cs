@@ -136,6 +136,7 @@ public class SceneManager : MonoBehaviour
 
 	public void ToMenuPageL()
 	{
+		OpenHomeScene ();
 		StartCoroutine (AsyncLoadLevel(menuscene));
         MainPage = true;
 		StartCoroutine (WaitForLoginPage());

@@ -161,6 +161,12 @@ public class TrainingTests : TrainingTest {
 		Assert.True(PlayerLoop.RunUntil(() => result.correctPercentage.text == "100%", 60));
 		Assert.Equal(new[] { "20", "锁定" }, new[] { result.gameScore.text, result.historyScore.text });
 		Assert.Empty(Api.Received("getquestion").Concat(Api.Received("uploaddata")).Concat(Api.Received("maxscore")));
+		// The login prompt of a logged-out share, taken from the training scene, shows the login page.
+		PopupManager.GetInstance().PopupMessage("GoToLoginPage", "未登录", "登录", "看看");
+		PlayerLoop.RunFrames(1);
+		Popup<PW_Choice>().Choose(1);
+		Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "MainPage" && sm.curscenename == "LoginPage"));
+		Assert.True(Page("LoginPage").activeInHierarchy);
 	}
 
 	[Fact]
