@@ -356,7 +356,9 @@ public class Selecter : MonoBehaviour
 		float value = 0;
 
 		Vector2 mousepos = (data as PointerEventData).position;
-		Vector2 curpos = mousepos;
+		Vector2 curpos;
+		RectTransformUtility.ScreenPointToLocalPointInRectangle(trans, mousepos, (data as PointerEventData).pressEventCamera, out curpos);
+		curpos -= trans.rect.min;
 		if (horizontal) {
 			value = curpos.x / trans.rect.width;
 		} else {

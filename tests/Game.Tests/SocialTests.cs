@@ -312,7 +312,7 @@ public class SocialTests : SceneTest {
 		Assert.Equal("排名 ：2", rank.rankt.text);
 		Assert.Equal("50%", rank.percentaget.text);
 
-		selecter.ClickSelect(new PointerEventData { position = new Vector2(500, 0) });
+		selecter.ClickSelect(new PointerEventData { position = selecter.transform.TransformPoint(new Vector3(200, 0)) });
 		Assert.True(PlayerLoop.RunUntil(() => rank.rankt.text == "排名 ：--"));
 		Assert.Equal("1002", Api.Received("gamerank").Last()["gmid"]);
 		Assert.Equal("0", board.scoret.text);
