@@ -23,7 +23,7 @@ public class SetSizeAndPos : MonoBehaviour {
 		parenttrans = transform.parent.GetComponent<RectTransform> ();
 		trans = GetComponent<RectTransform> ();
 		if (horizontal) {
-			trans.offsetMin = new Vector2 (parenttrans.rect.width / 18f * 41, 0);
+			trans.offsetMin = new Vector2 (-parenttrans.rect.width / 18f * 41, 0);
 			trans.offsetMax = new Vector2 (parenttrans.rect.width / 18f * 41, 0);
 		} else {
 			trans.offsetMin = new Vector2 (0, -parenttrans.rect.height / 18f * 41);
