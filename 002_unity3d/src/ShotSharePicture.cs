@@ -14,6 +14,7 @@ public class ShotSharePicture : MonoBehaviour
 	private static ShotSharePicture _instance;
 
 	public string shareurl = string.Empty;
+	bool sharefailed = false;
 	string storemessage;
 	public string ShareMessage
 	{
@@ -100,7 +101,7 @@ public class ShotSharePicture : MonoBehaviour
 	}
 
 	/// <summary>
-	/// If error is non-zero, shareurl stays empty and sharing keeps waiting.
+	/// If error is non-zero, shareurl stays empty and sharing stops.
 	/// </summary>
 	void ShareUrlCallback(string data, long token)
 	{
@@ -108,6 +109,10 @@ public class ShotSharePicture : MonoBehaviour
 		if((int)node["error"] == 0)
 		{
 			shareurl = node["result"]["shareid"].ToString();
+		}
+		else
+		{
+			sharefailed = true;
 		}
 	}
 
@@ -129,9 +134,11 @@ public class ShotSharePicture : MonoBehaviour
 	IEnumerator sharing(JsonData data)
 	{
 		// GetShareTips clears shareurl first, so this loop waits for the fresh id. If the request
-		// fails it waits forever.
+		// fails it stops.
+		sharefailed = false;
 		StartCoroutine(GetShareID(data["sharestate"].ToString()));
-		while(string.IsNullOrEmpty(shareurl)) yield return null;
+		while(string.IsNullOrEmpty(shareurl) && !sharefailed) yield return null;
+		if(sharefailed) yield break;
 		storemessage = data["message"].ToString();
 		Hashtable hs = new Hashtable();
 		// Result 4 gets the link inside the content text; result 2 puts the message in the title
