@@ -80,7 +80,7 @@ public class SlidingUI : MonoBehaviour {
                 shadowtran.localScale = tran.localScale * modvalue;
             }
         }
-        else
+        else if (myshadow != null)
         {
             myshadow.enabled = false;
         }
