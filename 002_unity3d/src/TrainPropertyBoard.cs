@@ -51,7 +51,7 @@ public class TrainPropertyBoard : MonoBehaviour {
         {
             sr.vertical = true;
             // Shorter containers scroll; rows are fixed at 39dp, stacked downward from the top.
-            board.sizeDelta = new Vector2(0, container.rect.height-Global.dp2px(234));
+            board.sizeDelta = new Vector2(0, Global.dp2px(234) - container.rect.height);
 
             for (int i = 0; i < trans.Length; i++)
             {
