@@ -73,7 +73,7 @@ public class UniqueSymbols : MonoBehaviour {
 			// Symbol objects are only ever added, never removed, so the pool grows to the largest
 			// question seen; a smaller question leaves extra objects unused at the end of the
 			// list.
-			if (lastTotalSymbols != totalSymbols) {
+			if (lastTotalSymbols < totalSymbols) {
 				// Creates only the shortfall, e.g. going from 16 to 25 symbols adds 9.
 				for (int i = 0; i < totalSymbols - lastTotalSymbols; i++) {
 					GameObject sbObj = Instantiate (symbolPrefab);
@@ -92,7 +92,7 @@ public class UniqueSymbols : MonoBehaviour {
 			}
 		}else{
 			totalSymbols = questions [questionIndex].data3.Count;
-			if (lastTotalSymbols != totalSymbols) {
+			if (lastTotalSymbols < totalSymbols) {
 				for (int i = 0; i < totalSymbols - lastTotalSymbols; i++) {
 					GameObject sbObj = Instantiate (symbolPrefab);
 					Symbols sb = sbObj.GetComponent<Symbols> ();
@@ -117,13 +117,17 @@ public class UniqueSymbols : MonoBehaviour {
 	IEnumerator showQuestions(){
 
 		for (int i = 0; i < totalSymbols; i++) {
-			// Only the first totalSymbols pooled objects are refreshed; any beyond that keep the
-			// previous question's state.
+			// Only the first totalSymbols pooled objects are refreshed; any beyond that are
+			// deactivated below.
+			sbs [i].gameObject.SetActive (true);
 			sbs [i].Sprite = Global.LoadSprite ("Images/1027/symbols" + spriteS [i]);
 			sbs [i].isUnique = isUniqueS [i];
 			sbs [i].Position = setPosition (posS [i]);
 			sbs [i].Index = i;
 			sbs [i].popOut ();
+		}
+		for (int i = totalSymbols; i < sbs.Count; i++) {
+			sbs [i].gameObject.SetActive (false);
 		}
 
 		yield return new WaitForSeconds (POP_ANIMATION_TIME);
