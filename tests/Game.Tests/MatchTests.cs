@@ -1,5 +1,5 @@
-// The online match (J15-J22) from the start scene's PK button through the match scene that it registers, against a
-// second client made of the project's own websocket classes; and sharing (J31).
+// The online match from the start scene's PK button through the match scene that it registers, against a
+// second client made of the project's own websocket classes; and sharing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -151,7 +151,7 @@ public class MatchTests : TrainingTest {
 		// A swipe to the right brings the rank panel back.
 		Find<SlideController>().GetComponent<EventTrigger>().Execute(EventTriggerType.Drag, new PointerEventData { delta = new Vector2(40, 0) });
 		Assert.True(Until(() => GameObject.Find("RankPanel").transform.localPosition.x == 0));
-		// J22: the opponent asked to be a friend: push code 1, then the request; the button is spent.
+		// The opponent asked to be a friend: push code 1, then the request; the button is spent.
 		Button add = Find<AddFriend>().GetComponent<Button>();
 		add.Click();
 		Assert.True(Until(() => !add.interactable && Api.Pushes.ContainsKey(bob.Guid)));

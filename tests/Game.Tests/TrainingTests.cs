@@ -1,4 +1,4 @@
-// Training (J23, J24): a game chosen from the games table or the day's suggestions, played for 30 s, scored
+// Training: a game chosen from the games table or the day's suggestions, played for 30 s, scored
 // with the game's rules and the server's diffv, uploaded and shown; TrainingTest holds what the game tests share.
 using System;
 using System.Linq;
