@@ -49,7 +49,7 @@ public class ChallengerInfoController : MonoBehaviour {
             for (int i = 0; i < data["list"].Count; i++) {
                 JsonData json = data["list"][i];
                 // Entries whose selfguid has no cached info are still listed, but without info and
-                // customertype, and the window that opens for them reads info.
+                // customertype; their row and window show no name or picture.
                 if (infomap.ContainsKey(json["selfguid"].ToString())) {
                     json["info"] = infomap[json["selfguid"].ToString()]["info"];
                     json["customertype"] = infomap[json["selfguid"].ToString()]["type"];

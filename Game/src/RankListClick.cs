@@ -65,7 +65,7 @@ public class RankListClick : MonoBehaviour {
 		
 		int level = Utils.getKeyValue<int>(rankdata, "level", 1);
 		// The level is 1-based, with 1 when missing; the bars come from the entry one past the
-		// zero-based index, so level 3 reads levels[3].
+		// zero-based index, so level 3 reads levels[3]; the top level reads its own.
 		level--;
 		float[] maxvals = new float[6];
 		float maxf = 0;
