@@ -308,7 +308,7 @@ public class MatchTests : TrainingTest {
 		BroadcastManager.GetInstance().BroadCast("ShowRankWindow", Call("ranklist", "guid", guid, "count", "1")["ranklist"][0]);
 		Opponent waiting = new Opponent(guid);
 		rank.PKClick();
-		Assert.True(Until(() => Against("Bob")));
+		Assert.True(Until(() => Against("Bob") && waiting.Got.Any(m => m.type == "matched")));
 		Assert.Equal(guid, waiting.Last("matched")["targetid"].ToString());
 		string token = waiting.Last("matched")["pktoken"].ToString();
 		Assert.NotEmpty(token);
