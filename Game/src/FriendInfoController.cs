@@ -86,6 +86,8 @@ public class FriendInfoController : MonoBehaviour {
         offset = 0;
         saveddata.Clear();
         refresh = true;
+        // A hidden page stops its 0.5 s timer, so the refresh on return does not wait for it.
+        timeout = true;
     }
 
     private void RefreshInfo(JsonData data) {

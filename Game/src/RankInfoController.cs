@@ -111,6 +111,8 @@ public class RankInfoController : MonoBehaviour {
 			LoginManager.GetInstance().GetRankData(string.Empty, 10, -1);
 		}
 		refresh = true;
+		// A hidden page stops its 0.5 s timer, so the refresh on return does not wait for it.
+		timeout = true;
 	}
 	
 	void RefreshInfo(JsonData data){

@@ -102,6 +102,17 @@ public class SocialTests : SceneTest {
 		PlayerLoop.RunFrames(20);
 	}
 
+	/// <summary>A pull that fetches, the page left before any frame runs, and its answer let in while the page is hidden.</summary>
+	static void PullAndLeave(SlidePanelForFreeList list, Vector2 delta) {
+		PointerEventData e = At(list, 0, 0, delta);
+		EventTrigger ev = list.GetComponent<EventTrigger>();
+		ev.OnPointerDown(e);
+		ev.OnDrag(e);
+		ev.OnEndDrag(e);
+		sm.ToHomePage();
+		Settle();
+	}
+
 	static void SwipeDelete(SlidePanelForFreeList list, int index) {
 		Drag(list, index, new Vector2(-80, 0));
 		Tap(list, index, 250);
@@ -122,6 +133,10 @@ public class SocialTests : SceneTest {
 		Assert.True(PlayerLoop.RunUntil(() => Shown(list, 10)));
 		Assert.Equal("10", Api.Received("friends").Last()["offset"]);
 		Assert.Equal(Nick(friends[10]), Row<FreeItemUIForFriends>(list, 10).TNickName.text);
+		// Left at once after a pull to the top: the list comes back on return.
+		PullAndLeave(list, new Vector2(0, -250));
+		sm.ToFriendPage();
+		Assert.True(PlayerLoop.RunUntil(() => Shown(list, 9)));
 
 		SwipeDelete(list, 0);
 		PW_Choice ask = Popup<PW_Choice>();
@@ -261,6 +276,10 @@ public class SocialTests : SceneTest {
 		Assert.True(PlayerLoop.RunUntil(() => Shown(list, 7)));
 		Assert.Equal("6", Rank(list, 0));
 		Assert.Equal("13", Rank(list, 7));
+		// Left at once after a pull, its answer coming while the page is hidden: the list comes back on return.
+		PullAndLeave(list, new Vector2(0, -250));
+		sm.ToRankPage();
+		Assert.True(PlayerLoop.RunUntil(() => Shown(list, 7) && Rank(list, 0) == "6"));
 		Drag(list, 0, new Vector2(0, -250));
 		Assert.True(PlayerLoop.RunUntil(() => Rank(list, 0) == "1"));
 		Assert.Equal("1", Api.Received("ranklist").Last()["sort"]);
