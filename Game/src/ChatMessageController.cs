@@ -204,13 +204,12 @@ public class ChatMessageController : MonoBehaviour
 	
 	void GetInfoUp()
 	{
-		// The state is set before the busy check, so a reply that is already pending gets handled
-		// as this mode.
-		state = ChatState.loadold;
+		// The state is set after the busy check, so a reply that is already pending keeps its mode.
 		if(getting)
 		{
 			return ;
 		}
+		state = ChatState.loadold;
 		getting = true;
 		if (datalist.Count < 1) 
 		{
@@ -244,11 +243,11 @@ public class ChatMessageController : MonoBehaviour
 	
 	void GetInfoDown()
 	{
-		state = ChatState.loadnew;
 		if(getting)
 		{
 			return ;
 		}
+		state = ChatState.loadnew;
 		getting = true;
 		LoginManager.GetInstance().GetUserInboxMsg(targuid, Global.ComTime());
 		timeout = false;

@@ -423,6 +423,16 @@ public class SocialTests : SceneTest {
 		Assert.Equal(14, received().Length);
 		System.Func<string, float> y = text => view.GetComponentsInChildren<MessagePrefabUI>().Single(b => b.GetComponentInChildren<Text>()?.text == text).tran.anchoredPosition.y;
 		Assert.True(y("hello") > y("news1") && y("news1") > y("news2"));	// at the bottom, oldest first
+		// A pull to the top while newer messages are under way leaves their answer as newer messages.
+		Call("senduserinboxmsg", "accesstoken", S(bob, "accesstoken"), "guid", lm.user.guid, "message", "news3");
+		Api.Delay = System.TimeSpan.FromSeconds(3);
+		Pull(view, 10000000);
+		Pull(view, -10000000);
+		Api.Delay = System.TimeSpan.Zero;
+		Assert.True(PlayerLoop.RunUntil(() => received().Contains("news3")));
+		Settle();
+		Assert.Equal(15, received().Length);
+		Assert.True(y("news2") > y("news3"));
 
 		BroadcastManager.GetInstance().BroadCast("CleanChatUI", new JsonData());
 		PlayerLoop.RunFrames(1);
