@@ -93,22 +93,18 @@ public class SocialTests : SceneTest {
 	}
 
 	/// <summary>A drag from a row by delta: up past the end pages on, down past the start reloads, left swipes it open.</summary>
-	static void Drag(SlidePanelForFreeList list, int index, Vector2 delta) {
+	static void Drag(SlidePanelForFreeList list, int index, Vector2 delta, int frames = 20) {
 		PointerEventData e = At(list, index, 0, delta);
 		EventTrigger ev = list.GetComponent<EventTrigger>();
 		ev.OnPointerDown(e);
 		ev.OnDrag(e);
 		ev.OnEndDrag(e);
-		PlayerLoop.RunFrames(20);
+		PlayerLoop.RunFrames(frames);
 	}
 
 	/// <summary>A pull that fetches, the page left before any frame runs, and its answer let in while the page is hidden.</summary>
 	static void PullAndLeave(SlidePanelForFreeList list, Vector2 delta) {
-		PointerEventData e = At(list, 0, 0, delta);
-		EventTrigger ev = list.GetComponent<EventTrigger>();
-		ev.OnPointerDown(e);
-		ev.OnDrag(e);
-		ev.OnEndDrag(e);
+		Drag(list, 0, delta, 0);
 		sm.ToHomePage();
 		Settle();
 	}
